@@ -251,6 +251,7 @@ namespace Tests
 
 			while (!splash.IsDisposed && watch.ElapsedMilliseconds < 5000)
 			{
+				Application.DoEvents();
 				Thread.Sleep(50);
 			}
 

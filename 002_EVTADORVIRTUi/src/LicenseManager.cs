@@ -150,7 +150,7 @@ namespace EVTADOR.VIRTUi
                 // Set after the indicator stops, and before the message box, so readers see the
                 // expiry while the box is still open.
                 m_demoExpired = true;
-                MessageBox.Show(m_owner, Resources.TheDemoTimeHasExpiredTheWeightWillNoLongerBeUpdatedContactGalbeTroWeighingSystemsForALicense,
+                MessageBox.Show(m_owner, Resources.TheDemoTimeHasExpiredTheWeightWillNoLongerBeUpdatedContactDrasaTorForALicense,
                         Resources.DemoMode, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             finally
@@ -330,6 +330,9 @@ namespace EVTADOR.VIRTUi
                 {
                     // A timer exists only after a failed validation. With a valid licence there is
                     // nothing to dispose and DemoExpired stays false.
+                    // In demo mode the scales drop weights once the demo has expired.
+                    foreach (var scale in m_indicator.Scales)
+                        scale.DemoMode = true;
                     m_demoTimer = new System.Timers.Timer();
                     m_demoTimer.Elapsed += m_demoTimer_Elapsed;
                     m_demoTimer.Interval = DEMO_TIME;

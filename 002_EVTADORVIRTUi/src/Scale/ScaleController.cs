@@ -4,7 +4,6 @@ using Castle.Core;
 
 using log4net;
 
-using EVTADOR.Serial;
 using EVTADOR.Threading;
 using EVTADOR.Win32;
 

@@ -1,4 +1,3 @@
-using EVTADOR.WinServices;
 
 namespace EVTADOR.VIRTUi.Settings
 {

@@ -144,7 +144,7 @@ namespace EVTADOR.VIRTUi.Settings
 
             try
             {
-                if (terminator == EndOfLineTerminator.CrLf)
+                if (terminator == EndOfLineTerminator.CRLF)
                     return "\r\n";
 
                 return "\r";

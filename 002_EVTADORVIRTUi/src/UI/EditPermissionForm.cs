@@ -7,6 +7,7 @@ using System.Windows.Forms;
 
 using EVTADOR.Windows.Forms;
 using EVTADOR.Security;
+using EVTADOR.VIRTUi.Security;
 
 namespace EVTADOR.VIRTUi.UI
 {

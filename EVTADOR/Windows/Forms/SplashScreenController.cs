@@ -1,10 +1,9 @@
-using System.Threading;
 using System.Windows.Forms;
 
 namespace EVTADOR.Windows.Forms
 {
 	/// <summary>
-	/// Shows a splash form on its own thread while the application starts, and closes it after a
+	/// Shows a splash form while the application starts, without blocking it, and closes it after a
 	/// given time.
 	/// </summary>
 	public static class SplashScreenController
@@ -13,47 +12,33 @@ namespace EVTADOR.Windows.Forms
 		private static SplashForm m_form;
 
 		/// <summary>
-		/// Shows the splash and returns once it is on screen; it closes itself after the seconds.
+		/// Shows the splash on the calling (UI) thread and returns at once; a timer of that thread
+		/// closes it after the seconds, as soon as the thread handles its messages again.
 		/// </summary>
 		public static void Show(SplashForm form, int seconds)
 		{
-			using (ManualResetEvent shown = new ManualResetEvent(false))
+			Timer timer = new Timer();
+			timer.Interval = seconds * 1000;
+			timer.Tick += (sender, e) =>
 			{
-				Thread thread = new Thread(() =>
+				timer.Dispose();
+				lock (m_lock)
 				{
-					using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
-					{
-						timer.Interval = seconds * 1000;
-						timer.Tick += (sender, e) =>
-						{
-							timer.Stop();
-							form.Close();
-						};
-						form.Shown += (sender, e) =>
-						{
-							lock (m_lock)
-							{
-								m_form = form;
-							}
+					m_form = null;
+				}
 
-							timer.Start();
-							shown.Set();
-						};
-						form.FormClosed += (sender, e) =>
-						{
-							lock (m_lock)
-							{
-								m_form = null;
-							}
-						};
-						Application.Run(form);
-					}
-				});
-				thread.IsBackground = true;
-				thread.SetApartmentState(ApartmentState.STA);
-				thread.Start();
-				shown.WaitOne();
+				// Disposed, not closed: Mono ignores Close on a form while a modal dialog is open.
+				form.Dispose();
+			};
+
+			lock (m_lock)
+			{
+				m_form = form;
 			}
+
+			form.Show();
+			form.Refresh();
+			timer.Start();
 		}
 
 		/// <summary>
@@ -63,10 +48,19 @@ namespace EVTADOR.Windows.Forms
 		{
 			lock (m_lock)
 			{
-				if (m_form != null)
+				if (m_form == null)
+					return;
+
+				SplashForm form = m_form;
+				if (form.InvokeRequired)
 				{
-					SplashForm form = m_form;
 					form.BeginInvoke((MethodInvoker)(() => form.Status = message));
+				}
+				else
+				{
+					// start-up work holds the UI thread, so the new status is painted at once
+					form.Status = message;
+					form.Update();
 				}
 			}
 		}

@@ -10,7 +10,7 @@ using System.Drawing.Printing;
 
 namespace EVTADOR.VIRTUi.UI.Configuration
 {
-	public class CommunicationsSettingsForm : EVTADOR.Windows.Forms.ConfigurationFormBase, EVTADOR.Windows.Forms.IDialog
+	public class CommunicationsSettingsForm : EVTADOR.Windows.Forms.ConfigurationFormBase, EVTADOR.VIRTUi.UI.IDialog
 	{
 		#region Private Members
 
@@ -491,26 +491,26 @@ namespace EVTADOR.VIRTUi.UI.Configuration
 		/// The IDialog members forward to the Form base so the dialog can be driven through the
 		/// interface alone.
 		/// </summary>
-		System.Windows.Forms.DialogResult EVTADOR.Windows.Forms.IDialog.ShowDialog(System.Windows.Forms.IWin32Window parent)
+		System.Windows.Forms.DialogResult EVTADOR.VIRTUi.UI.IDialog.ShowDialog(System.Windows.Forms.IWin32Window parent)
 		{	
 			return base.ShowDialog(parent);	
 		}
-		void EVTADOR.Windows.Forms.IDialog.Close()
+		void EVTADOR.VIRTUi.UI.IDialog.Close()
 		{
 			base.Close();
 		}
 
-		void EVTADOR.Windows.Forms.IDialog.Hide()
+		void EVTADOR.VIRTUi.UI.IDialog.Hide()
 		{
 			base.Hide();
 		}
 
-		void EVTADOR.Windows.Forms.IDialog.Show()
+		void EVTADOR.VIRTUi.UI.IDialog.Show()
 		{
 			base.Show();
 		}
 
-		Boolean EVTADOR.Windows.Forms.IDialog.Visible
+		Boolean EVTADOR.VIRTUi.UI.IDialog.Visible
 		{
 			get
 			{

@@ -344,9 +344,8 @@ namespace EVTADOR.VIRTUi.UI.Normal
                 m_logger.Info("Entering UpdateCurrentScale");
             try
             {
-                // The scale events are only wired when the weight is shown in the title, so with
-                // TitleWeight off, keyed tare requests are not handled by this view.
-                if(m_titleWeight)
+                // The scale events are always wired: keyed tare requests need the keypad, and
+                // the weight handler itself checks TitleWeight.
                 {
                     // The old scale is unhooked before switching, so its events no longer update
                     // the title and the view is not called twice for one reading.

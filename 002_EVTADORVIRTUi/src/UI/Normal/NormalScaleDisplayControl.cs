@@ -11,9 +11,7 @@ using log4net;
 
 using EVTADOR.Threading;
 using EVTADOR.VIRTUi.Scale;
-using EVTADOR.VIRTUi.Scale.Emulation;
 using EVTADOR.VIRTUi.Settings;
-using EVTADOR.VIRTUi.UI.Misc;
 
 #endregion
 

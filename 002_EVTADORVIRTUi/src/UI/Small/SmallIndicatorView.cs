@@ -6,8 +6,6 @@ namespace EVTADOR.VIRTUi.UI.Small
 	using System.Windows.Forms;
 
     using Castle.MicroKernel;
-    using PCS.Forms;
-    using PCS.Indicators;
     using EVTADOR.VIRTUi.Settings;
     using EVTADOR.Windows.Forms;
     using EVTADOR.Windows.Forms.MVC;
