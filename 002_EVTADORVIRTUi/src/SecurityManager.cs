@@ -37,7 +37,7 @@ namespace EVTADOR.VIRTUi
 
         public string UserFileURL
         {
-            get { return Path.Combine(Application.StartupPath, "users.xml"); }
+            get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users.xml"); }
         }
 
         public void PerformLogon(IWin32Window parentWindow)

@@ -1,0 +1,266 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using Castle.Windsor;
+using EVTADOR.Settings;
+using EVTADOR.VIRTUi;
+using EVTADOR.VIRTUi.iQube;
+using EVTADOR.VIRTUi.Scale;
+using EVTADOR.VIRTUi.Settings;
+using EVTADOR.VIRTUi.UI;
+using EVTADOR.VIRTUi.UI.Normal;
+using Xunit;
+using static Tests.VirtuiTestSupport;
+
+namespace Tests
+{
+	// The indicator, its scale controllers and the normal view as the program's container joins them.
+	public class IndicatorTests : IDisposable
+	{
+		private const string ScaleOneWeight = "\u00021   12.50   2.50LNS 0";
+		private readonly IWindsorContainer m_container = CreateContainer();
+		private readonly LoopbackServer m_server = new LoopbackServer();
+		private NormalIndicatorView m_view;
+
+		public void Dispose()
+		{
+			m_view?.Dispose();
+			m_container.Dispose();
+			m_server.Dispose();
+		}
+
+		// Resolves, initializes and shows the normal view as App.GetInitialView and MainViewManager do.
+		private NormalIndicatorView ShowView()
+		{
+			m_view = (NormalIndicatorView)m_container.Resolve("NormalIndicatorView", typeof(IIndicatorView));
+			m_view.InitializeView();
+			m_view.Show();
+			return m_view;
+		}
+
+		private static int[] Displays(NormalIndicatorView view)
+		{
+			return view.mainDrawingSurface.Controls.OfType<NormalScaleDisplayControl>().Select(d => d.ScaleNumber).ToArray();
+		}
+
+		private static void CallProtected(object target, Type declaring, string method, EventArgs e)
+		{
+			declaring.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { e });
+		}
+
+		[Fact]
+		public void WeightLinesFillSnapshotsLabelsAndTheView()
+		{
+			IIndicator indicator = StartIndicator(m_container, m_server);
+			NormalIndicatorView view = ShowView();
+			m_server.Send("ENABLED_SCALES=1|2|", "CAPACITY=1|3000 x 0.5 lb|CLC 1|SC 2|Scale One|Both",
+				"CAPACITY=2|60 x 0.01 kg|CLC 2|SC 3|Scale Two|Keyed", ScaleOneWeight, "\u00022    0.00   0.00KgZ 0");
+			ScaleController one = (ScaleController)indicator.Scales[0], two = (ScaleController)indicator.Scales[1];
+			WaitFor(() => two.Snapshot != null && view.Text == "Scale One: 12.50 lb ", "weights on the title");
+
+			Assert.Equal(new[] { true, true, false, false, false }, indicator.Scales.Select(s => s.Enabled));
+			Assert.Equal(new[] { 1, 2 }, Displays(view));
+			Assert.Equal(new object[] { "3000 x 0.5 lb", "CLC 1", "SC 2", "Scale One", TareFunctions.Both },
+				new object[] { one.CapacityLabel, one.ClcLabel, one.SecLabel, one.Name, one.TareFunction });
+			Assert.Equal(TareFunctions.Keyed, two.TareFunction);
+
+			WeightSnapshot net = one.Snapshot, zero = two.Snapshot;
+			Assert.Equal(new object[] { 1, "12.50", "2.50", "lb", WeighMode.Net, 12.50m, 15.00m, true, false, false },
+				new object[] { net.ScaleNumber, net.DisplayWeight, net.TareDisplayWeight, net.PrintableUnitsString, net.WeighMode,
+					net.NetWeight, net.GrossWeight, net.IsStable, net.IsCenterOfZero, net.IsEmulated });
+			Assert.Equal(new object[] { "0.00", "kg", WeighMode.Gross, true, true, true },
+				new object[] { zero.DisplayWeight, zero.PrintableUnitsString, zero.WeighMode, zero.IsStable, zero.IsCenterOfZero, zero.IsEmulated });
+		}
+
+		[Fact]
+		public void ScaleClickButtonsAndFunctionKeysSendTheirCommands()
+		{
+			IIndicator indicator = StartIndicator(m_container, m_server);
+			NormalIndicatorView view = ShowView();
+			m_server.Send("ENABLED_SCALES=1|2|", "CAPACITY=2|60 kg|CLC 2|SC 3|Scale Two|Both", "\u00022    1.00   0.00KGS 0");
+			WaitFor(() => Displays(view).Length == 2 && indicator.Scales[1].Snapshot != null, "two scales");
+
+			NormalScaleDisplayControl second = view.mainDrawingSurface.Controls.OfType<NormalScaleDisplayControl>().Single(d => d.ScaleNumber == 2);
+			CallProtected(second, typeof(Control), "OnClick", EventArgs.Empty);
+			Assert.Equal("SETCURRENTSCALE=2", m_server.ReadCommand());
+
+			FrontPanelButton[] buttons = { view.ZeroButton, view.GrossNetButton, view.TareButton, view.UnitsButton, view.PrintButton };
+			string[] commands = { "SC2.ZERO", "SC2.GROSSNET", "SC2.TARE", "SC2.UNITS", "KPRINT" };
+			for (int i = 0; i < buttons.Length; i++)
+			{
+				CallProtected(buttons[i], typeof(FrontPanelButton), "OnClick", EventArgs.Empty);
+				Assert.Equal(commands[i], m_server.ReadCommand());
+				CallProtected(view, typeof(Control), "OnKeyUp", new KeyEventArgs(Keys.F5 + i));
+				Assert.Equal(commands[i], m_server.ReadCommand());
+			}
+		}
+
+		[Fact]
+		public void KeyedTareSendsTheKeypadValueOrClearAndNothingOnCancel()
+		{
+			IIndicator indicator = StartIndicator(m_container, m_server);
+			m_server.Send("CAPACITY=2|60 kg|CLC 2|SC 3|Scale Two|Keyed");
+			ScaleController two = (ScaleController)indicator.Scales[1];
+			WaitFor(() => two.TareFunction == TareFunctions.Keyed, "keyed tare");
+
+			// Answers as NormalIndicatorView's keypad handler does. (Under the view, ShowDialog's idle
+			// command update reads users.xml beside Application.StartupPath, the xunit runner's folder.)
+			string[] keys = null;
+			two.KeyedTareRequired += (sender, e) =>
+			{
+				using (Keypad pad = new Keypad("kg"))
+				{
+					pad.Show();
+					foreach (string key in keys)
+						pad.Controls.OfType<Button>().First(b => b.Text == key).PerformClick();
+					e.Cancel = pad.DialogResult != DialogResult.OK;
+					e.ClearTare = pad.ClearTare;
+					e.TareValue = Convert.ToDecimal(pad.TareValue);
+				}
+			};
+			keys = new[] { "1", "2", "C", "3", "5", "OK" };
+			two.TareScale();
+			Assert.Equal("SC2.SETTARE=35", m_server.ReadCommand());
+			keys = new[] { "Clear Tare" };
+			two.TareScale();
+			Assert.Equal("SC2.CLRTAR", m_server.ReadCommand());
+			keys = new[] { "9", "Cancel" };
+			two.TareScale();
+			two.ZeroScale();
+			Assert.Equal("SC2.ZERO", m_server.ReadCommand());
+		}
+
+		[Fact]
+		public void SilenceOrStopLineIsAnErrorAndDataOrStartLineRecovers()
+		{
+			IIndicator indicator = StartIndicator(m_container, m_server);
+			List<string> errors = new List<string>();
+			int recovered = 0;
+			indicator.CommunicationsError += (sender, e) => { lock (errors) errors.Add(e.Message); };
+			indicator.CommunicationsErrorRecovered += (sender, e) => Interlocked.Increment(ref recovered);
+			Func<string[]> errorsSoFar = () => { lock (errors) return errors.ToArray(); };
+
+			m_server.KeepAlive(false);
+			WaitFor(() => errorsSoFar().Length > 0, "the no-data error");
+			Assert.Equal("No communications from the VIRTUi Server.", errorsSoFar()[0]);
+			m_server.KeepAlive(true);
+			WaitFor(() => recovered == 1, "recovery on data");
+			m_server.Send(ScaleOneWeight);
+			WaitFor(() => indicator.Scales[0].Snapshot != null, "weights again");
+
+			lock (errors) errors.Clear();
+			m_server.Send("SCALE_COMM_STOPPED");
+			WaitFor(() => errorsSoFar().Length > 0, "the stop error");
+			Assert.Equal(new[] { "" }, errorsSoFar());
+			m_server.Send("SCALE_COMM_STARTED");
+			WaitFor(() => recovered == 2, "recovery on start");
+		}
+
+		[Fact]
+		public void DiagnosticAndIqubeLinesReachTheIndicator()
+		{
+			IIndicator indicator = StartIndicator(m_container, m_server);
+			DiagnosticStateChangedEventArgs diagnostic = null;
+			indicator.DiagnosticStateChanged += (sender, e) => diagnostic = e;
+			m_server.Send("IQUBE.SN= 00123 ", "IQUBE.VER=2.05", "SCALE_DIAGNOSTIC_EVENT|2| |C|1!1.5?3!-0.25?|1 2 4|");
+			WaitFor(() => diagnostic != null, "the diagnostic event");
+
+			Assert.Equal("00123", indicator.IqubeSerialNumber);
+			Assert.Equal("2.05", indicator.IqubeVersion);
+			Assert.Equal(new object[] { 2, " ", "C", "Cell Connection", "1 2 4" }, new object[] { diagnostic.ScaleNumber,
+				diagnostic.PreviousDiagnosticState, diagnostic.NewDiagnosticState, diagnostic.NewDiagnosticStateReadable, diagnostic.AdditionalContextData });
+			Assert.Equal(new Dictionary<int, double> { { 1, 1.5 }, { 3, -0.25 } }, diagnostic.CellValues);
+		}
+	}
+
+	// Public calls that nothing in the program reaches yet.
+	public class VirtuiCallsTests
+	{
+		[Fact]
+		public void CryptographyRoundTripsAndHashesLikeTheUserFile()
+		{
+			const string text = "admin|Grüße 12.5 lb";
+			string sealedText = new Cryptography("key").EncryptEncodeString(text);
+			Assert.Equal(text, new Cryptography("key").DecodeDecryptString(sealedText));
+
+			Cryptography crypto = new Cryptography("key");
+			byte[] clear = { 0, 1, 2, 3, 250 };
+			MemoryStream stream = new MemoryStream();
+			using (var encrypting = crypto.WrapStreamForEncryption(stream))
+				encrypting.Write(clear, 0, clear.Length);
+			byte[] encrypted = stream.ToArray();
+			Assert.Equal(crypto.Encrypt(clear), encrypted);
+			Assert.Equal(clear, crypto.Decrypt(encrypted));
+			byte[] read = new byte[16];
+			Assert.Equal(clear.Length, crypto.WrapStreamForDecryption(new MemoryStream(encrypted)).Read(read, 0, read.Length));
+			Assert.Equal(clear, read.Take(clear.Length));
+
+			// SHA-256 of nothing, and the shipped admin password "admin".
+			Assert.Equal("E3B0C44298FC1C149AFBF4C8996FB92427AE41E4649B934CA495991B7852B855", Cryptography.ComputeHash(""));
+			XElement admin = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users.xml")).Root.Element("user");
+			Assert.Equal((string)admin.Attribute("password"), Cryptography.ComputeHash("admin"));
+		}
+
+		[Fact]
+		public void EdpEnumTextsAndTerminatorsAreLookedUp()
+		{
+			Assert.Equal("KEYED", EdpEnumAttribute.FromMember(TareFunctions.Keyed));
+			Assert.Equal(TareFunctions.PushButton, EdpEnumAttribute.FindEnumValue("pbtare", typeof(TareFunctions)));
+			Assert.Null(EdpEnumAttribute.FindEnumValue("None", typeof(TareFunctions)));
+			Assert.Equal("No Tare", EdpEnumDescriptionAttribute.FromMember(TareFunctions.None));
+			Assert.Equal(EndOfLineTerminator.CRLF, EdpEnumDescriptionAttribute.FindEnumValue("cr/lf", typeof(EndOfLineTerminator)));
+			Assert.Null(EdpEnumDescriptionAttribute.FindEnumValue("LF", typeof(EndOfLineTerminator)));
+
+			Assert.Equal("\r\n", SettingsManager.GetTerminatorString(EndOfLineTerminator.CRLF));
+			Assert.Equal("\r", SettingsManager.GetTerminatorString(EndOfLineTerminator.CR));
+		}
+
+		[Fact]
+		public void DueDateIsTheDefault120WorkingDaysFromToday()
+		{
+			UserSettings settings = new UserSettings(new XmlPersistSettings(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".config")));
+			DateTime today = DateTime.Now.Date;
+			settings.AdjustDueDate();
+
+			// 120 days Monday to Friday are 24 weeks from a weekday; from a weekend they end on a Friday.
+			int weekendOffset = today.DayOfWeek == DayOfWeek.Saturday ? 1 : today.DayOfWeek == DayOfWeek.Sunday ? 2 : 0;
+			Assert.Equal(today.AddDays(24 * 7 - weekendOffset), settings.NextCalibrationDate.Date);
+		}
+
+		[Fact]
+		public void DiagnosticTextsFollowTheStateLayouts()
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+			try
+			{
+				var cells = new Dictionary<int, double> { { 1, 1.5 }, { 2, -0.25 } };
+				var connection = new DiagnosticStateChangedEventArgs(1, "C", " ", cells, "1 2 4; 3 1");
+				const string cellText = "Cell:1 Raw mV:1.500000\r\nCell:2 Raw mV:-0.250000\r\n";
+				const string connectionText = "Scale:1  Cell:2\r\nScale:1  Cell:4\r\n\r\nScale:3  Cell:1\r\n\r\n";
+				Assert.Equal(cellText, connection.FormattedCellValues);
+				Assert.Equal(connectionText, connection.FormattedAdditionalContextData);
+				Assert.Equal("iQube2 Diagnostic Event Detected.\r\nScale: 1\r\nPrevious State: No Error\r\nNew State: Cell Connection\r\n" +
+					"Cell Data\r\n---------\r\n" + cellText + "\r\nAdditional Data\r\n----------------\r\n" + connectionText, connection.ToString());
+
+				Assert.Equal("No cell connection problems.\r\n\r\n", new DiagnosticStateChangedEventArgs(1, "C", " ", cells, "OK").FormattedAdditionalContextData);
+				Assert.Equal("Scale:1 Threshold:50\r\n----------------------------\r\nCell:1 mV:60\r\nCell:2 mV:70\r\n\r\n\r\n",
+					new DiagnosticStateChangedEventArgs(1, "V", " ", cells, "1 50 1:60 x 2:70").FormattedAdditionalContextData);
+
+				var cleared = new DiagnosticStateChangedEventArgs(4, " ", "V", new Dictionary<int, double>(), "1 50");
+				Assert.Equal("iQube2 Diagnostic Event Detected.\r\nScale: 4\r\nPrevious State: Overloaded Cell\r\nNew State: No Error\r\n" +
+					"Cell Data\r\n---------\r\n\r\nAdditional Data\r\n----------------\r\n", cleared.ToString());
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+		}
+	}
+}
