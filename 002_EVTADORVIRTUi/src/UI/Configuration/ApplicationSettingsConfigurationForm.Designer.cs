@@ -111,7 +111,6 @@ namespace EVTADOR.VIRTUi.UI.Configuration
             this.startSmallView.Size = new System.Drawing.Size(256, 17);
             this.startSmallView.TabIndex = 6;
             this.startSmallView.Text = "Start VIRTUi2 in Small View";
-            this.startSmallView.Visible = false;
             // 
             // minimizeToTrayCheck
             // 

@@ -203,7 +203,7 @@ namespace EVTADOR.VIRTUi.UI.Configuration
 
 			// StartupView packs two flags: 1 is small view, 2 is minimized, 3 is both, and 0 is
 			// neither. Minimized counts only while minimizing is allowed.
-			if ( startSmallView.Checked && (!startMinimizedCheck.Checked) )
+			if ( startSmallView.Checked && !(startMinimizedCheck.Checked && allowMinimizeCheck.Checked) )
 				m_settings.StartupView = 1;
 			else if ( (!startSmallView.Checked) && startMinimizedCheck.Checked && allowMinimizeCheck.Checked )
 				m_settings.StartupView = 2;

@@ -220,8 +220,9 @@ namespace EVTADOR.VIRTUi.UI.Configuration
 				}
 
 				// FindStringExact returns -1 when the stored printer is no longer installed, and
-				// setting SelectedIndex to -1 leaves the list with no selection.
-				windowsTicketPrinter.SelectedIndex = windowsTicketPrinter.FindStringExact(m_settingsManager.CommunicationsSettings.PrinterName, 0);	
+				// setting SelectedIndex to -1 leaves the list with no selection. The search starts
+				// before the first item: Mono's search from item 0 never ends on a one-item list.
+				windowsTicketPrinter.SelectedIndex = windowsTicketPrinter.FindStringExact(m_settingsManager.CommunicationsSettings.PrinterName);	
 								
 			}
 			finally

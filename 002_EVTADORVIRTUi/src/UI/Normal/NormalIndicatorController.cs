@@ -184,12 +184,13 @@ namespace EVTADOR.VIRTUi.UI.Normal
         // resolved from the kernel, so no ReleaseComponent is needed.
         using (CommunicationsSettingsForm communicationsSettingsForm = new CommunicationsSettingsForm(SettingsManager))
         {
-          // The restart notice is attached to the shared settings object, not to the form. Each
-          // time this command runs, another handler is added, and none is removed here.
-          communicationsSettings.CommSettingsChanged += (s, args) =>
+          // The restart notice is attached to the shared settings object, not to the form, and
+          // removed again once the dialog has closed, so each change shows it once.
+          CommunicationsSettings.CommSettingsChangedEventHandler restartNotice = (s, args) =>
             {
               MessageBox.Show(m_view, Properties.Resources.YouMustRestartVIRTUiBeforeYourNewSettingWillTakeEffect);
             };
+          communicationsSettings.CommSettingsChanged += restartNotice;
 
           // Refresh runs only when the dialog ends with OK. The main view is refreshed either way.
           if (communicationsSettingsForm.ShowDialog(m_view) == DialogResult.OK)
@@ -198,6 +199,7 @@ namespace EVTADOR.VIRTUi.UI.Normal
           }
 
           m_view.Refresh();
+          communicationsSettings.CommSettingsChanged -= restartNotice;
         }
       }
       finally
