@@ -33,7 +33,7 @@ namespace EVTADOR.VIRTUi
             set
                 {
                     m_printData = value;
-                    m_lines = m_printData.Replace("\n", "").Split('\r');
+                    m_lines = m_printData.Replace("\r\n", "\n").Split('\r', '\n');
                 }
         }
 
@@ -101,17 +101,18 @@ namespace EVTADOR.VIRTUi
                     g.ReleaseHdc(hDC);
                 }
 
-                // Set page units to hundredths of an inch
-                g.PageUnit = GraphicsUnit.Inch;
-                g.PageScale = (float)0.01;
+                // Set page units to points (Mono's printer graphics ignores PageScale and places
+                // text in points); margins come in hundredths of an inch, 0.72 points each
+                g.PageUnit = GraphicsUnit.Point;
+                const float pointsPerUnit = 0.72f;
 
                 // Retrieve hard margins for this page, and adjust for them 
-                g.TranslateTransform(-margins.Left, -margins.Top);
+                g.TranslateTransform(-margins.Left * pointsPerUnit, -margins.Top * pointsPerUnit);
 
-                float leftMargin = Math.Max(e.MarginBounds.Left, margins.Left);
-                float rightMargin = Math.Max(e.MarginBounds.Right, margins.Right);
-                float topMargin = Math.Max(e.MarginBounds.Top, margins.Top);
-                float bottomMargin = Math.Max(e.MarginBounds.Bottom, margins.Bottom) - topMargin;
+                float leftMargin = Math.Max(e.MarginBounds.Left, margins.Left) * pointsPerUnit;
+                float rightMargin = Math.Max(e.MarginBounds.Right, margins.Right) * pointsPerUnit;
+                float topMargin = Math.Max(e.MarginBounds.Top, margins.Top) * pointsPerUnit;
+                float bottomMargin = Math.Max(e.MarginBounds.Bottom, margins.Bottom) * pointsPerUnit - topMargin;
                 float width = rightMargin - leftMargin;
 
                 // Set header y pos
@@ -144,7 +145,7 @@ namespace EVTADOR.VIRTUi
                     if (m_lines[m_currentLine].Length > 0)
                     {
                         // Setup string formats
-                        SizeF layoutSize = new SizeF(bodyRect.Width, bodyRect.Height - bodyYPos);
+                        SizeF layoutSize = new SizeF(bodyRect.Width, bodyRect.Bottom - bodyYPos);
                         StringFormat format = new StringFormat();
                         format.LineAlignment = StringAlignment.Near;
                         format.Alignment = StringAlignment.Near;

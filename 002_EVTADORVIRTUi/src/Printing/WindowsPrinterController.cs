@@ -1,4 +1,6 @@
+using System;
 using System.Drawing.Printing;
+using System.Linq;
 using System.Reflection;
 using EVTADOR.VIRTUi.Settings;
 
@@ -20,9 +22,15 @@ namespace EVTADOR.VIRTUi.Printing
 
         public void PrintTicket(string ticketText)
         {
+            string printerName = m_settingsManager.CommunicationsSettings.PrinterName;
+            // Mono's PrinterSettings throws a NullReferenceException for a name that is not installed
+            if (printerName.Length > 0 && !PrinterSettings.InstalledPrinters.Cast<string>().Contains(printerName))
+            {
+                throw new InvalidOperationException("Printer '" + printerName + "' is not installed");
+            }
             using (CustomPrintDocument document = new CustomPrintDocument())
             {
-                document.PrinterSettings.PrinterName = m_settingsManager.CommunicationsSettings.PrinterName;
+                document.PrinterSettings.PrinterName = printerName;
                 // tickets arrive on a worker thread: print without a progress dialog
                 document.PrintController = new StandardPrintController();
                 document.DocumentName = "VIRTUi2 Weigh Ticket";

@@ -1,0 +1,11 @@
+#!/usr/bin/env bash
+# Stand-in for the ticket printer: a CUPS queue "TicketPDF" (cups-pdf) that writes each printed page as a PDF to ~/PDF.
+# Run as root; safe to run again.
+set -eu
+if ! dpkg -s cups printer-driver-cups-pdf >/dev/null 2>&1; then
+  apt-get update
+  DEBIAN_FRONTEND=noninteractive apt-get install -y cups printer-driver-cups-pdf
+fi
+pgrep -x cupsd >/dev/null || cupsd   # returns once the scheduler is ready
+lpstat -p TicketPDF >/dev/null 2>&1 ||
+  lpadmin -p TicketPDF -E -v cups-pdf:/ -P /usr/share/ppd/cups-pdf/CUPS-PDF_opt.ppd
