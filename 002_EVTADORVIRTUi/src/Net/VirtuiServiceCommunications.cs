@@ -608,6 +608,10 @@ namespace EVTADOR.VIRTUi.Net
             {
                 m_clientSocket.EndSend(ar);
             }
+            catch (ObjectDisposedException)
+            {
+                // The socket was closed (stop or reset) before the send was ended.
+            }
             finally
             {
                 if (m_logger.IsInfoEnabled)

@@ -6,6 +6,7 @@ namespace EVTADOR.VIRTUi.UI.Small
 	using System.Windows.Forms;
 
     using Castle.MicroKernel;
+    using EVTADOR.VIRTUi.Scale;
     using EVTADOR.VIRTUi.Settings;
     using EVTADOR.Windows.Forms;
     using EVTADOR.Windows.Forms.MVC;
@@ -18,6 +19,7 @@ namespace EVTADOR.VIRTUi.UI.Small
         private readonly IKernel m_kernel;
         private Label Display;
         private bool m_titleWeight;
+        private IScaleController m_currentScale;
         private FrontPanelButton minimizeButton;
         private FrontPanelButton switchViewButton;
         internal AnnunciatorControl secondaryIndicator;
@@ -42,6 +44,9 @@ namespace EVTADOR.VIRTUi.UI.Small
         public SmallIndicatorView(IKernel kernel) : base(kernel)
 		{
             this.InitializeComponent();
+            // Hot spots, region and background are fixed pixels, so a font wider than Tahoma
+            // (e.g. its stand-in under Mono) must not stretch the controls away from them.
+            base.AutoScaleMode = AutoScaleMode.None;
             // Registered right after the controls exist so the position manager can track this
             // form from the start.
             FormPosManager.GetInstance().RegisterForm(this);
@@ -75,6 +80,12 @@ namespace EVTADOR.VIRTUi.UI.Small
 
 		protected override void InitializeFrontPanelButtons()
 		{
+            // Created once, like the normal view's: the controller wires the first ones, and a
+            // second set would leave dead hot spots on the form.
+            if (base.m_zero != null)
+            {
+                return;
+            }
             // All five front-panel buttons share y = 189 and size 82 x 32, spaced about 96 pixels
             // apart starting at x = 23, in a row below the readout.
             base.m_zero = new FrontPanelButton(this, new System.Drawing.Rectangle(new System.Drawing.Point(0x17, 0xbd), new System.Drawing.Size(0x52, 0x20)), this.toolTip);
@@ -94,6 +105,88 @@ namespace EVTADOR.VIRTUi.UI.Small
             // The colour is looked up by name; Color.FromName does not throw on an unknown name
             // but returns a colour that has no ARGB value.
             this.Display.ForeColor = Color.FromName(this.Settings.FormatSettings.DisplayColor);
+        }
+
+        /// <summary>
+        /// As in the normal view, the old scale is let go and the current scale's weights, labels
+        /// and keyed tare requests come to this view.
+        /// </summary>
+        protected override void UpdateCurrentScale()
+        {
+            this.ReleaseCurrentScale();
+            this.m_currentScale = base.Indicator.CurrentScale;
+            this.m_currentScale.WeightAvailable += this.m_currentScale_WeightAvailable;
+            this.m_currentScale.UpdatePacketReceived += this.m_currentScale_UpdatePacketReceived;
+            this.m_currentScale.KeyedTareRequired += this.m_currentScale_KeyedTareRequired;
+            this.m_currentScale_UpdatePacketReceived(this, null);
+        }
+
+        private void ReleaseCurrentScale()
+        {
+            if (this.m_currentScale != null)
+            {
+                this.m_currentScale.WeightAvailable -= this.m_currentScale_WeightAvailable;
+                this.m_currentScale.UpdatePacketReceived -= this.m_currentScale_UpdatePacketReceived;
+                this.m_currentScale.KeyedTareRequired -= this.m_currentScale_KeyedTareRequired;
+            }
+        }
+
+        /// <summary>
+        /// Shows a weight the way the normal scale display paints it, and puts it in the title
+        /// when TitleWeight is on.
+        /// </summary>
+        private void m_currentScale_WeightAvailable(object sender, WeightAvailableEventArgs e)
+        {
+            if (this.InvokeRequired)
+            {
+                base.Invoke(new EventHandler<WeightAvailableEventArgs>(this.m_currentScale_WeightAvailable), new object[] { sender, e });
+                return;
+            }
+            WeightSnapshot snapshot = e.Snapshot;
+            this.Display.Text = snapshot.IsOverload ? EVTADOR.VIRTUi.Properties.Resources.Overload : snapshot.IsInvalid ? EVTADOR.VIRTUi.Properties.Resources.Invalid : snapshot.IsWarmup ? EVTADOR.VIRTUi.Properties.Resources.Warmup : snapshot.DisplayWeight;
+            this.grossIndicator.State = snapshot.WeighMode == WeighMode.Gross;
+            this.netIndicator.State = !this.grossIndicator.State;
+            this.zeroIndicator.State = snapshot.IsCenterOfZero;
+            this.motionIndicator.State = !snapshot.IsStable;
+            // The lamp beside the label naming the unit lights; a unit neither label names
+            // takes the primary label.
+            if (this.secondaryUnitsLabel.Text != snapshot.PrintableUnitsString)
+            {
+                this.primaryUnitsLabel.Text = snapshot.PrintableUnitsString;
+            }
+            this.primaryIndicator.State = this.primaryUnitsLabel.Text == snapshot.PrintableUnitsString;
+            this.secondaryIndicator.State = !this.primaryIndicator.State;
+            this.legalForTradeLabel.Visible = snapshot.IsEmulated;
+            if (this.m_titleWeight)
+            {
+                this.Text = (snapshot.IsInvalid || snapshot.IsOverload) ? this.Display.Text : string.Format("{3}: {0} {1} {2}", snapshot.DisplayWeight, snapshot.PrintableUnitsString, snapshot.IsStable ? "" : "[M]", this.m_currentScale.Name);
+            }
+        }
+
+        private void m_currentScale_UpdatePacketReceived(object sender, UpdatePacketReceivedEventArgs e)
+        {
+            if (this.InvokeRequired)
+            {
+                base.Invoke(new EventHandler<UpdatePacketReceivedEventArgs>(this.m_currentScale_UpdatePacketReceived), new object[] { sender, e });
+                return;
+            }
+            // The capacity label is too narrow for the "Capacity" prefix; its designer text shows it bare.
+            this.capacityLabel.Text = this.m_currentScale.CapacityLabel;
+            this.clcLabel.Text = string.Format(EVTADOR.VIRTUi.Properties.Resources.CLCLabel, this.m_currentScale.ClcLabel);
+            this.secCapLabel.Text = string.Format(EVTADOR.VIRTUi.Properties.Resources.SecCLabel, this.m_currentScale.SecLabel);
+        }
+
+        private void m_currentScale_KeyedTareRequired(object sender, KeyedTareRequiredEventArgs e)
+        {
+            using (Keypad keypad = new Keypad(this.m_currentScale.Snapshot.PrintableUnitsString))
+            {
+                e.Cancel = keypad.ShowDialog(this) != DialogResult.OK;
+                if (!e.Cancel)
+                {
+                    e.ClearTare = keypad.ClearTare;
+                    e.TareValue = Convert.ToDecimal(keypad.TareValue);
+                }
+            }
         }
 
         private void InitializeControlButtons()
@@ -307,9 +400,9 @@ namespace EVTADOR.VIRTUi.UI.Small
             this.Display.ForeColor = System.Drawing.Color.Red;
             this.Display.Location = new System.Drawing.Point(128, 64);
             this.Display.Name = "Display";
-            this.Display.Size = new System.Drawing.Size(264, 48);
+            this.Display.Size = new System.Drawing.Size(264, 52);
             this.Display.TabIndex = 3;
-            this.Display.Text = "123456";
+            this.Display.Text = "";
             this.Display.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             // SecondaryUnitsLabel
             this.secondaryUnitsLabel.BackColor = System.Drawing.Color.Transparent;
@@ -317,7 +410,7 @@ namespace EVTADOR.VIRTUi.UI.Small
             this.secondaryUnitsLabel.ForeColor = System.Drawing.Color.Silver;
             this.secondaryUnitsLabel.Location = new System.Drawing.Point(440, 74);
             this.secondaryUnitsLabel.Name = "secondaryUnitsLabel";
-            this.secondaryUnitsLabel.Size = new System.Drawing.Size(66, 16);
+            this.secondaryUnitsLabel.Size = new System.Drawing.Size(66, 18);
             this.secondaryUnitsLabel.TabIndex = 30;
             this.secondaryUnitsLabel.Text = "kg";
             this.secondaryUnitsLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
@@ -327,7 +420,7 @@ namespace EVTADOR.VIRTUi.UI.Small
             this.primaryUnitsLabel.ForeColor = System.Drawing.Color.Silver;
             this.primaryUnitsLabel.Location = new System.Drawing.Point(440, 55);
             this.primaryUnitsLabel.Name = "primaryUnitsLabel";
-            this.primaryUnitsLabel.Size = new System.Drawing.Size(66, 16);
+            this.primaryUnitsLabel.Size = new System.Drawing.Size(66, 18);
             this.primaryUnitsLabel.TabIndex = 29;
             this.primaryUnitsLabel.Text = "lb";
             this.primaryUnitsLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
@@ -355,7 +448,7 @@ namespace EVTADOR.VIRTUi.UI.Small
             this.legalForTradeLabel.ForeColor = System.Drawing.Color.Red;
             this.legalForTradeLabel.Location = new System.Drawing.Point(186, 36);
             this.legalForTradeLabel.Name = "legalForTradeLabel";
-            this.legalForTradeLabel.Size = new System.Drawing.Size(141, 19);
+            this.legalForTradeLabel.Size = new System.Drawing.Size(170, 19);
             this.legalForTradeLabel.TabIndex = 33;
             this.legalForTradeLabel.Text = "Not Legal For Trade";
             this.legalForTradeLabel.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
@@ -466,6 +559,7 @@ namespace EVTADOR.VIRTUi.UI.Small
         {
             if (disposing)
             {
+                this.ReleaseCurrentScale();
                 if (this.switchViewButton != null)
                 {
                     this.switchViewButton.Dispose();
