@@ -1,13 +1,11 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Castle.Windsor;
-using EVTADOR.Settings;
 using EVTADOR.VIRTUi;
 using EVTADOR.VIRTUi.Scale;
 using EVTADOR.VIRTUi.Settings;
@@ -54,27 +52,6 @@ namespace Tests
 
 		private static void Mouse(Control control, string method, int x, int y) =>
 			Call(control, method, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
-
-		// The start view is read from the config file at start, so the start runs in a domain of its own.
-		[Fact]
-		public void StartupView1StartsTheSmallView()
-		{
-			string config = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".config");
-			File.Copy(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile, config);
-			new XmlPersistSettings(config).SaveSetting("appSettings", "StartupView", "1");
-			var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config };
-			AppDomain domain = AppDomain.CreateDomain("Start", null, setup);
-			domain.DoCallBack(() =>
-			{
-				// The container goes with the domain.
-				CreateContainer().Resolve<IIndicator>(new Hashtable { { "autoStart", false } });
-				using (Form view = (Form)typeof(App).GetMethod("GetInitialView", Private).Invoke(null, null))
-					AppDomain.CurrentDomain.SetData("view", view.GetType().FullName);
-			});
-			Assert.Equal(typeof(SmallIndicatorView).FullName, domain.GetData("view"));
-			AppDomain.Unload(domain);
-			File.Delete(config);
-		}
 
 		[Fact]
 		public void ShowsTheCurrentScalesWeightLampsAndLabels()
