@@ -101,39 +101,71 @@ namespace Tests
 			}
 		}
 
+		// The view's own keypad answers a keyed tare, also with the weight kept out of the title.
 		[Fact]
 		public void KeyedTareSendsTheKeypadValueOrClearAndNothingOnCancel()
 		{
 			IIndicator indicator = StartIndicator(m_container, m_server);
-			m_server.Send("CAPACITY=2|60 kg|CLC 2|SC 3|Scale Two|Keyed");
-			ScaleController two = (ScaleController)indicator.Scales[1];
-			WaitFor(() => two.TareFunction == TareFunctions.Keyed, "keyed tare");
+			m_container.Resolve<ApplicationSettings>().TitleWeight = false;
+			NormalIndicatorView view = ShowView();
+			m_server.Send("CAPACITY=1|60 kg|CLC 2|SC 3|Scale One|Keyed", ScaleOneWeight);
+			WaitFor(() => ((ScaleController)indicator.Scales[0]).TareFunction == TareFunctions.Keyed && indicator.Scales[0].Snapshot != null, "keyed tare");
 
-			// Answers as NormalIndicatorView's keypad handler does. (Under the view, ShowDialog's idle
-			// command update reads users.xml beside Application.StartupPath, the xunit runner's folder.)
 			string[] keys = null;
-			two.KeyedTareRequired += (sender, e) =>
+			using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 })
 			{
-				using (Keypad pad = new Keypad("kg"))
+				// Clicks the keys on the keypad the view opens (modal).
+				timer.Tick += (sender, e) =>
 				{
-					pad.Show();
-					foreach (string key in keys)
+					Keypad pad = Application.OpenForms.OfType<Keypad>().FirstOrDefault(f => f.Visible);
+					if (pad == null || keys == null)
+						return;
+					string[] pressed = keys;
+					keys = null;
+					foreach (string key in pressed)
 						pad.Controls.OfType<Button>().First(b => b.Text == key).PerformClick();
-					e.Cancel = pad.DialogResult != DialogResult.OK;
-					e.ClearTare = pad.ClearTare;
-					e.TareValue = Convert.ToDecimal(pad.TareValue);
+				};
+				timer.Start();
+				foreach (var press in new[] { ("1 2 C 3 5 OK", "SC1.SETTARE=35"), ("Clear Tare", "SC1.CLRTAR"), ("9 Cancel", null) })
+				{
+					keys = press.Item1.Replace("Clear Tare", "Clear_Tare").Split().Select(k => k.Replace('_', ' ')).ToArray();
+					CallProtected(view.TareButton, typeof(FrontPanelButton), "OnClick", EventArgs.Empty);
+					if (press.Item2 != null)
+						Assert.Equal(press.Item2, m_server.ReadCommand());
 				}
-			};
-			keys = new[] { "1", "2", "C", "3", "5", "OK" };
-			two.TareScale();
-			Assert.Equal("SC2.SETTARE=35", m_server.ReadCommand());
-			keys = new[] { "Clear Tare" };
-			two.TareScale();
-			Assert.Equal("SC2.CLRTAR", m_server.ReadCommand());
-			keys = new[] { "9", "Cancel" };
-			two.TareScale();
-			two.ZeroScale();
-			Assert.Equal("SC2.ZERO", m_server.ReadCommand());
+			}
+			indicator.CurrentScale.ZeroScale();
+			Assert.Equal("SC1.ZERO", m_server.ReadCommand());
+		}
+
+		// Without a licence the demo runs, and once it has expired the scales drop the weights.
+		[Fact]
+		public void WithoutALicenceTheScalesDropWeightsOnceTheDemoHasExpired()
+		{
+			IIndicator indicator = StartIndicator(m_container, m_server);
+			FieldInfo current = typeof(App).GetField("m_licenseManager", BindingFlags.NonPublic | BindingFlags.Static);
+			using (LicenseManager licence = m_container.Resolve<LicenseManager>())
+			using (System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 50 })
+			{
+				closer.Tick += (sender, e) => Application.OpenForms.OfType<EVTADOR.Licensing.InvalidLicenseForm>().FirstOrDefault(f => f.Visible)?.Close();
+				closer.Start();
+				licence.ValidateLicense();
+				Assert.All(indicator.Scales, scale => Assert.True(scale.DemoMode));
+
+				SetField(licence, "m_demoExpired", true);
+				current.SetValue(null, licence);
+				try
+				{
+					m_server.Send(ScaleOneWeight);
+					Thread.Sleep(600);
+					Application.DoEvents();
+					Assert.Null(indicator.Scales[0].Snapshot);
+				}
+				finally
+				{
+					current.SetValue(null, null);
+				}
+			}
 		}
 
 		[Fact]

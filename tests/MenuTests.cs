@@ -236,6 +236,24 @@ namespace Tests
 			Assert.Equal(saved, File.ReadAllBytes(ConfigFile));
 		}
 
+		// "Start minimized" left ticked while minimizing is not allowed does not count, so the small start view stays.
+		[Fact]
+		public void SmallStartViewIsKeptWhenTheGreyedStartMinimizedIsTicked()
+		{
+			Keep(ConfigFile);
+			ShowView(true);
+			Dialogs(m_view.applicationConfigurationToolStripMenuItem.PerformClick,
+				On<ApplicationSettingsConfigurationForm>(form =>
+				{
+					Find<CheckBox>(form, "allowMinimizeCheck").Checked = Find<CheckBox>(form, "startMinimizedCheck").Checked = true;
+					Find<CheckBox>(form, "allowMinimizeCheck").Checked = false;
+					Find<CheckBox>(form, "startSmallView").Checked = true;
+					Click(form, "saveButton");
+				}),
+				Message(new List<string>()));
+			Assert.Equal("1", new XmlPersistSettings(ConfigFile).GetSetting("appSettings", "StartupView", null));
+		}
+
 		[Fact]
 		public void CommunicationsRefusesBadPortsAndSavesAChangeThatReconnectsWithOneNotice()
 		{
@@ -243,6 +261,8 @@ namespace Tests
 			ShowView(true);
 			List<string> errors = new List<string>(), shown = new List<string>();
 			string printer = null;
+			// A visit left with Cancel leaves no notice behind for the next change.
+			Dialogs(m_view.communicationsToolStripMenuItem.PerformClick, On<CommunicationsSettingsForm>(form => Click(form, "cancelButton")));
 			Dialogs(m_view.communicationsToolStripMenuItem.PerformClick,
 				On<CommunicationsSettingsForm>(form =>
 				{
