@@ -74,7 +74,9 @@ namespace EVTADOR.VIRTUi
         public string[] GetRoles(string resourceID)
         {
             string resourceName;
-            return m_kernel.Resolve<XMLLogonUserManager>(new System.Collections.Hashtable { { "userFileURL", UserFileURL } })
+            // Asked on every idle update of the menus: the shared user manager keeps the file it
+            // last read or wrote instead of reading it again each time.
+            return m_kernel.Resolve<XMLLogonUserManager>(new System.Collections.Hashtable { { "userFileURL", UserFileURL }, { "cacheDocument", true } })
                 .GetRolesForResource(resourceID, out resourceName);
         }
 
