@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -11,6 +14,7 @@ using Castle.Windsor;
 using EVTADOR.Settings;
 using EVTADOR.VIRTUi;
 using EVTADOR.VIRTUi.iQube;
+using EVTADOR.VIRTUi.Net;
 using EVTADOR.VIRTUi.Scale;
 using EVTADOR.VIRTUi.Settings;
 using EVTADOR.VIRTUi.UI;
@@ -101,9 +105,24 @@ namespace Tests
 			}
 		}
 
-		// The view's own keypad answers a keyed tare, also with the weight kept out of the title.
+		// The view's own keypad answers a keyed tare, also with the weight kept out of the title; a decimal
+		// comma keyed on a German machine reaches the indicator as a point.
 		[Fact]
 		public void KeyedTareSendsTheKeypadValueOrClearAndNothingOnCancel()
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				KeyedTare();
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+		}
+
+		private void KeyedTare()
 		{
 			IIndicator indicator = StartIndicator(m_container, m_server);
 			m_container.Resolve<ApplicationSettings>().TitleWeight = false;
@@ -126,7 +145,7 @@ namespace Tests
 						pad.Controls.OfType<Button>().First(b => b.Text == key).PerformClick();
 				};
 				timer.Start();
-				foreach (var press in new[] { ("1 2 C 3 5 OK", "SC1.SETTARE=35"), ("Clear Tare", "SC1.CLRTAR"), ("9 Cancel", null) })
+				foreach (var press in new[] { ("1 2 C 3 , 5 OK", "SC1.SETTARE=3.5"), ("Clear Tare", "SC1.CLRTAR"), ("9 Cancel", null) })
 				{
 					keys = press.Item1.Replace("Clear Tare", "Clear_Tare").Split().Select(k => k.Replace('_', ' ')).ToArray();
 					CallProtected(view.TareButton, typeof(FrontPanelButton), "OnClick", EventArgs.Empty);
@@ -190,8 +209,68 @@ namespace Tests
 			m_server.Send("SCALE_COMM_STOPPED");
 			WaitFor(() => errorsSoFar().Length > 0, "the stop error");
 			Assert.Equal(new[] { "" }, errorsSoFar());
+			m_server.Send("SCALE_COMM_STOPPED", "SCALE_COMM_STARTED");
+			WaitFor(() => recovered == 2, "recovery on start after a second stop line");
+
+			// A start line while the no-data check runs replaces it: data keeps the errors away.
 			m_server.Send("SCALE_COMM_STARTED");
-			WaitFor(() => recovered == 2, "recovery on start");
+			WaitFor(() => recovered == 3, "recovery on a second start");
+			lock (errors) errors.Clear();
+			Thread.Sleep(1200);
+			Assert.Empty(errorsSoFar());
+		}
+
+		// A restart armed after many errors without recovery goes with the indicator.
+		[Fact]
+		public void DisposeDisarmsThePendingRestart()
+		{
+			Indicator indicator = (Indicator)StartIndicator(m_container, m_server);
+			FieldInfo restart = typeof(Indicator).GetField("m_restartCommTimer", BindingFlags.NonPublic | BindingFlags.Instance);
+			SetField(indicator, "m_commErrorsReceived", 200L);
+			m_server.KeepAlive(false);
+			WaitFor(() => restart.GetValue(indicator) != null, "the restart to be armed");
+			indicator.Dispose();
+			Assert.Null(restart.GetValue(indicator));
+		}
+
+		// A button without a host ticks quietly; a disposed one no longer clicks on its host.
+		[Fact]
+		public void FrontPanelButtonWithoutHostTicksAndOnceDisposedLeavesItsHost()
+		{
+			using (FrontPanelButton loose = new FrontPanelButton(null, new Rectangle(0, 0, 10, 10)))
+				typeof(FrontPanelButton).GetMethod("m_mousePositionTimer_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(loose, new object[] { null, EventArgs.Empty });
+
+			using (Control host = new Control())
+			{
+				int clicks = 0;
+				FrontPanelButton button = new FrontPanelButton(host, new Rectangle(0, 0, 10, 10));
+				button.Click += (sender, e) => clicks++;
+				Action click = () =>
+				{
+					CallProtected(host, typeof(Control), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+					CallProtected(host, typeof(Control), "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+				};
+				click();
+				button.Dispose();
+				click();
+				Assert.Equal(1, clicks);
+			}
+		}
+
+		// A disposed scale display (one from the designer's constructor too) no longer follows the settings.
+		[Fact]
+		public void DisposedScaleDisplayLetsGoOfTheSettings()
+		{
+			new NormalScaleDisplayControl().Dispose();
+			StartIndicator(m_container, m_server);
+			NormalScaleDisplayControl display = m_container.Resolve<NormalScaleDisplayControl>(new System.Collections.Hashtable { { "scaleNumber", 1 } });
+			Color colour = display.m_displayColor;
+			display.Dispose();
+
+			ISettingsManager settings = m_container.Resolve<ISettingsManager>();
+			settings.FormatSettings.DisplayColor = colour == Color.Lime ? "Red" : "Lime";
+			CallProtected(settings, typeof(SettingsManager), "OnSettingsChanged", EventArgs.Empty);
+			Assert.Equal(colour, display.m_displayColor);
 		}
 
 		[Fact]
@@ -200,7 +279,9 @@ namespace Tests
 			IIndicator indicator = StartIndicator(m_container, m_server);
 			DiagnosticStateChangedEventArgs diagnostic = null;
 			indicator.DiagnosticStateChanged += (sender, e) => diagnostic = e;
-			m_server.Send("IQUBE.SN= 00123 ", "IQUBE.VER=2.05", "SCALE_DIAGNOSTIC_EVENT|2| |C|1!1.5?3!-0.25?|1 2 4|");
+			// A line with no scale number is dropped; a cell given twice keeps its last value.
+			m_server.Send("SCALE_DIAGNOSTIC_EVENT|x| |C|1!9?|1 2 4|", "IQUBE.SN= 00123 ", "IQUBE.VER=2.05",
+				"SCALE_DIAGNOSTIC_EVENT|2| |C|1!1.5?3!-0.5?3!-0.25?|1 2 4|");
 			WaitFor(() => diagnostic != null, "the diagnostic event");
 
 			Assert.Equal("00123", indicator.IqubeSerialNumber);
@@ -237,6 +318,11 @@ namespace Tests
 			Assert.Equal("E3B0C44298FC1C149AFBF4C8996FB92427AE41E4649B934CA495991B7852B855", Cryptography.ComputeHash(""));
 			XElement admin = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users.xml")).Root.Element("user");
 			Assert.Equal((string)admin.Attribute("password"), Cryptography.ComputeHash("admin"));
+
+			// Callers on several threads at once get the same hashes as one by one.
+			string[] hashes = new string[2000];
+			System.Threading.Tasks.Parallel.For(0, hashes.Length, i => hashes[i] = Cryptography.ComputeHash("admin" + i));
+			Assert.Equal(Enumerable.Range(0, hashes.Length).Select(i => Cryptography.ComputeHash("admin" + i)), hashes);
 		}
 
 		[Fact]
@@ -248,9 +334,48 @@ namespace Tests
 			Assert.Equal("No Tare", EdpEnumDescriptionAttribute.FromMember(TareFunctions.None));
 			Assert.Equal(EndOfLineTerminator.CRLF, EdpEnumDescriptionAttribute.FindEnumValue("cr/lf", typeof(EndOfLineTerminator)));
 			Assert.Null(EdpEnumDescriptionAttribute.FindEnumValue("LF", typeof(EndOfLineTerminator)));
+			// No enum type carries the attributes itself.
+			Assert.Null(EdpEnumAttribute.FromType(TareFunctions.Keyed));
+			Assert.Null(EdpEnumDescriptionAttribute.FromType(TareFunctions.Keyed));
 
 			Assert.Equal("\r\n", SettingsManager.GetTerminatorString(EndOfLineTerminator.CRLF));
 			Assert.Equal("\r", SettingsManager.GetTerminatorString(EndOfLineTerminator.CR));
+		}
+
+		private class PeerConnection : Connection
+		{
+			public PeerConnection(CustomTcpClient client) : base(client, -1) { }
+			protected override void HandleIncoming(byte[] incomingBuffer) { }
+		}
+
+		// A link whose peer has closed its side is closed and no longer alive.
+		[Fact]
+		public void ConnectionIsDeadOnceThePeerCloses()
+		{
+			CustomTcpListener listener = new CustomTcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			try
+			{
+				TcpClient peer = new TcpClient();
+				peer.Connect((IPEndPoint)listener.LocalEndpoint);
+				PeerConnection connection = new PeerConnection(listener.AcceptCustomTcpClient());
+				Assert.True(connection.ConnectionAlive);
+				peer.Close();
+				WaitFor(() => !connection.ConnectionAlive, "the link to close");
+			}
+			finally
+			{
+				listener.Stop();
+			}
+		}
+
+		// Net of a gross reading without a readable tare, and gross of a net one, are the unreadable marker.
+		[Fact]
+		public void NetAndGrossWithoutAReadableTareAreTheMarker()
+		{
+			WeightSnapshot gross = new WeightSnapshot { DisplayWeight = "15.00", WeighMode = WeighMode.Gross };
+			WeightSnapshot net = new WeightSnapshot { DisplayWeight = "12.50", TareDisplayWeight = "       ", WeighMode = WeighMode.Net };
+			Assert.Equal(new[] { 15.00m, decimal.MinValue, decimal.MinValue, 12.50m }, new[] { gross.GrossWeight, gross.NetWeight, net.GrossWeight, net.NetWeight });
 		}
 
 		[Fact]

@@ -254,6 +254,23 @@ namespace Tests
 			Assert.Equal("1", new XmlPersistSettings(ConfigFile).GetSetting("appSettings", "StartupView", null));
 		}
 
+		// Stored settings with the tray option on open with "start minimized" greyed: the two exclude each other.
+		[Fact]
+		public void StoredTrayOptionGreysStartMinimized()
+		{
+			ShowView(true);
+			EVTADOR.VIRTUi.Settings.ApplicationSettings settings = m_container.Resolve<EVTADOR.VIRTUi.Settings.ApplicationSettings>();
+			settings.AllowMinimize = settings.MinimizeToTray = true;
+			settings.StartupView = 1;
+			bool enabled = true;
+			Dialogs(m_view.applicationConfigurationToolStripMenuItem.PerformClick, On<ApplicationSettingsConfigurationForm>(form =>
+			{
+				enabled = Find<CheckBox>(form, "startMinimizedCheck").Enabled;
+				Click(form, "cancelButton");
+			}));
+			Assert.False(enabled);
+		}
+
 		[Fact]
 		public void CommunicationsRefusesBadPortsAndSavesAChangeThatReconnectsWithOneNotice()
 		{

@@ -20,6 +20,9 @@ namespace Tests
 				PreviewPrintController preview = new PreviewPrintController();
 				document.PrintController = preview;
 				document.PrintData = ticket;
+				// A document that never ends is stopped, to fail rather than hang.
+				int pages = 0;
+				document.PrintPage += (sender, e) => e.Cancel = ++pages > 100;
 				document.Print();
 				return preview.GetPreviewPageInfo().Length;
 			}
@@ -36,6 +39,9 @@ namespace Tests
 			// "\r\n" is one line break, as "\n" and "\r" are
 			Assert.Equal(pages, PreviewPages(string.Join("\r\n", lines)));
 			Assert.Equal(pages, PreviewPages(string.Join("\r", lines)));
+			// A line longer than a page runs on over the next pages.
+			int longLinePages = PreviewPages(string.Join(" ", Enumerable.Repeat(string.Join(" ", lines), 6)));
+			Assert.InRange(longLinePages, 2, 100);
 		}
 
 		[Fact]

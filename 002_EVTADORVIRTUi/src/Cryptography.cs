@@ -102,7 +102,11 @@ namespace EVTADOR.VIRTUi
 
             try
             {
-                return ConvertByteArrayToString(m_hashAlg.ComputeHash((new UnicodeEncoding()).GetBytes(value)));
+                // The shared hash instance is not thread-safe, so callers take turns on it.
+                lock (m_hashAlg)
+                {
+                    return ConvertByteArrayToString(m_hashAlg.ComputeHash((new UnicodeEncoding()).GetBytes(value)));
+                }
             }
             finally
             {

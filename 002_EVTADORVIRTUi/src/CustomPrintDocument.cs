@@ -165,6 +165,11 @@ namespace EVTADOR.VIRTUi
                                 // to the next page
                                 break;
                             }
+                            // Not even a whole page holds it: print the characters that fit and send
+                            // the rest of the line to the next page
+                            g.DrawString(m_lines[m_currentLine].Substring(0, charactersOnPage), m_bodyFont, m_defaultBrush,
+                                new RectangleF(new PointF(bodyRect.Left, bodyYPos), layoutSize), format);
+                            m_lines[m_currentLine] = m_lines[m_currentLine].Substring(charactersOnPage);
                             break;
                         }
                         

@@ -75,8 +75,9 @@ namespace EVTADOR.VIRTUi
         #region IDisposable Members
 
         /// <summary>
-        /// Only an explicit Dispose stops communications. The finalizer path leaves managed objects
-        /// alone. If Stop throws, m_disposed stays false and a later Dispose tries again.
+        /// Only an explicit Dispose stops communications and a pending restart. The finalizer path
+        /// leaves managed objects alone. If Stop throws, m_disposed stays false and a later Dispose
+        /// tries again.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -85,6 +86,11 @@ namespace EVTADOR.VIRTUi
 
             if (disposing)
             {
+                if (m_restartCommTimer != null)
+                {
+                    m_restartCommTimer.Dispose();
+                    m_restartCommTimer = null;
+                }
                 this.Stop();
                 GC.SuppressFinalize(this);
             }

@@ -109,8 +109,8 @@ namespace EVTADOR.VIRTUi.Net
             public bool Closed { get; private set; }
 
             /// <summary>
-            /// Sends at once rather than through the base class's BeginSend, whose callback would
-            /// throw on a thread-pool thread (ending the program) once the client has gone.
+            /// Sends at once rather than through the base class's BeginSend, so a client that has
+            /// gone is seen by the send itself.
             /// </summary>
             public override void Send(byte[] data)
             {

@@ -351,8 +351,8 @@ namespace EVTADOR.VIRTUi.Net
                     nBytesReceived = m_client.Socket.EndReceive(ar);
                 }
 
-                // Zero bytes means the peer closed its side. No further receive is posted, so
-                // reading stops for good.
+                // Zero bytes means the peer closed its side. No further receive is posted, and the
+                // link is closed and marked dead.
                 if (nBytesReceived > 0)
                 {
                     if (m_idleTimer != null)
@@ -386,6 +386,8 @@ namespace EVTADOR.VIRTUi.Net
                     }
 
                 }
+                else
+                    Close();
             }
             catch (Exception)
             {
@@ -413,6 +415,11 @@ namespace EVTADOR.VIRTUi.Net
                     // Each BeginSend must be completed by exactly one EndSend.
                     m_client.Socket.EndSend(ar);
                 }
+            }
+            catch (Exception)
+            {
+                // The peer reset the link, or the socket was closed, before the send ended.
+                Close();
             }
             finally
             {

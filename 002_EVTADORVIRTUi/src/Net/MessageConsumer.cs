@@ -203,7 +203,8 @@ namespace EVTADOR.VIRTUi.Net
         #endregion Event Methods
         private void HandleDiagnosticPacket(string message)
         {
-            // Field layout by index: 1 scale number (parsed, throws if not an integer), 2 and 3
+            // Field layout by index: 1 scale number (a packet whose scale is not an integer is
+            // logged and dropped), 2 and 3
             // passed to the event args in swapped order, 4 the '?'-separated list of "key!value"
             // pairs, 5 a trailing field.
             string[] splitByDelimPound = message.Split('|');
@@ -226,14 +227,19 @@ namespace EVTADOR.VIRTUi.Net
                         if (Int32.TryParse(splitDiagKeyVal[0], NumberStyles.Integer, CultureInfo.InvariantCulture, out key) &&
                             Double.TryParse(splitDiagKeyVal[1], NumberStyles.Float, CultureInfo.InvariantCulture, out val))
                         {
-                            // Add throws on a repeated key, so two pairs with the same key in one
-                            // packet throw here.
-                            valuesDictionary.Add(key, val);
+                            // A key repeated in one packet keeps its last value.
+                            valuesDictionary[key] = val;
                         }
                     }
                 }
             }
-            OnDiagnosticStateChanged(new DiagnosticStateChangedEventArgs(Int32.Parse(splitByDelimPound[1], CultureInfo.InvariantCulture),
+            int scaleNumber;
+            if (!Int32.TryParse(splitByDelimPound[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out scaleNumber))
+            {
+                m_logger.Error("Diagnostic Packet Parse Error: " + message);
+                return;
+            }
+            OnDiagnosticStateChanged(new DiagnosticStateChangedEventArgs(scaleNumber,
                                                                          splitByDelimPound[3],
                                                                          splitByDelimPound[2],
                                                                          valuesDictionary,

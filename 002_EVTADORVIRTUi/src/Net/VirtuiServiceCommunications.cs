@@ -138,8 +138,10 @@ namespace EVTADOR.VIRTUi.Net
                 m_consumer.CommunicationsStartedViaRequest += delegate(object sender, EventArgs e)
                 {
                     OnCommunicationsStartedViaRequest(e);
-                    // When communications are started by request, a fresh timer is created, so the
-                    // no-communications check runs again.
+                    // When communications are started by request, a fresh timer replaces any running
+                    // one, so the no-communications check runs again.
+                    if (m_noCommTimer != null)
+                        m_noCommTimer.Dispose();
                     m_noCommTimer = new Timer(new TimerCallback(NoCommTimerCB), null, m_maxNoCommTime, m_maxNoCommTime);
                     return;
                 };
@@ -147,7 +149,8 @@ namespace EVTADOR.VIRTUi.Net
                 {
                     // The timer is nulled as well as disposed. ReceiveCallback then skips
                     // resetting it and raises no recovery until communications are started again.
-                    m_noCommTimer.Dispose();
+                    if (m_noCommTimer != null)
+                        m_noCommTimer.Dispose();
                     m_noCommTimer = null;
                     OnCommunicationsStoppedViaRequest(e);
                     return;
@@ -538,8 +541,9 @@ namespace EVTADOR.VIRTUi.Net
                 if (bytesRead > 0)
                 {
                     // The timer is null after a stop request. Then data neither resets it nor
-                    // raises recovery.
-                    if (m_noCommTimer != null)
+                    // raises recovery. It is read once, as the consumer thread may null it.
+                    var noCommTimer = m_noCommTimer;
+                    if (noCommTimer != null)
                     {
                         using (TimedLock.Lock(CommunicationsFailureLock))
                         {
@@ -552,8 +556,14 @@ namespace EVTADOR.VIRTUi.Net
                             m_inCommunicationsFailure = false;
                         }
                         // Any data, even a partial message, pushes the next timeout a full 500 ms
-                        // away.
-                        m_noCommTimer.Change(m_maxNoCommTime, m_maxNoCommTime);
+                        // away, unless a stop or close has just disposed the timer.
+                        try
+                        {
+                            noCommTimer.Change(m_maxNoCommTime, m_maxNoCommTime);
+                        }
+                        catch (ObjectDisposedException)
+                        {
+                        }
                     }
 
                     // The bytes are copied out because m_readBuffer is reused by the next
@@ -611,6 +621,10 @@ namespace EVTADOR.VIRTUi.Net
             catch (ObjectDisposedException)
             {
                 // The socket was closed (stop or reset) before the send was ended.
+            }
+            catch (SocketException)
+            {
+                // The connection dropped before the send was ended.
             }
             finally
             {

@@ -459,9 +459,9 @@ namespace EVTADOR.VIRTUi.Scale
                         }
                         else
                         {
-                            // The decimal is formatted with the current culture, so a comma
-                            // decimal separator would reach the indicator as is.
-                            m_indicator.Communications.Send(string.Format("SC{0}.SETTARE={1}\r", m_scaleNumber, e.TareValue));
+                            // The decimal is formatted with the invariant culture, so the indicator
+                            // gets a decimal point whatever the machine's locale.
+                            m_indicator.Communications.Send(string.Format(System.Globalization.CultureInfo.InvariantCulture, "SC{0}.SETTARE={1}\r", m_scaleNumber, e.TareValue));
                         }
                     }
                 }

@@ -114,9 +114,10 @@ namespace EVTADOR.VIRTUi.Scale
             get 
             {
                 // In net mode, gross is displayed weight plus tare; for example 12.5 net with 2.5
-                // tare gives 15.0. If either text fails to parse, decimal.MinValue enters the sum
-                // and the addition can throw OverflowException.
-                return m_weighMode == WeighMode.Gross ? Weight : Weight + TareWeight;
+                // tare gives 15.0. If either text fails to parse, the sum is the decimal.MinValue
+                // marker itself.
+                return m_weighMode == WeighMode.Gross ? Weight
+                    : Weight == decimal.MinValue || TareWeight == decimal.MinValue ? decimal.MinValue : Weight + TareWeight;
             }
         }
 
@@ -233,9 +234,10 @@ namespace EVTADOR.VIRTUi.Scale
             get
             {
                 // In gross mode, net is weight minus tare; for example 15.0 gross with 2.5 tare
-                // gives 12.5. A parse failure yields decimal.MinValue, and subtracting a positive
-                // tare from it throws OverflowException.
-                return m_weighMode == WeighMode.Net ? Weight : Weight - TareWeight;
+                // gives 12.5. If either text fails to parse, the difference is the
+                // decimal.MinValue marker itself.
+                return m_weighMode == WeighMode.Net ? Weight
+                    : Weight == decimal.MinValue || TareWeight == decimal.MinValue ? decimal.MinValue : Weight - TareWeight;
             }
         }
 

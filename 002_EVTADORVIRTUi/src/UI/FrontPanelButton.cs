@@ -85,7 +85,7 @@ namespace EVTADOR.VIRTUi.UI
                     this.m_control.MouseLeave += m_control_MouseLeave;
                     // The button has no window of its own, so it draws on every paint of the host
                     // control. Images are stretched to fill m_rect.
-                    this.m_control.Paint += (sender, e) => this.Render(e.Graphics);
+                    this.m_control.Paint += Render;
                 }
 
                 this.m_rect = buttonRectangle;
@@ -138,8 +138,9 @@ namespace EVTADOR.VIRTUi.UI
             }
 
             // Repaints only the button area so the right image is drawn. false leaves child
-            // controls of the host untouched.
-            this.m_control.Invalidate(this.m_rect, false);
+            // controls of the host untouched. A button without a host has nothing to repaint.
+            if (this.m_control != null)
+                this.m_control.Invalidate(this.m_rect, false);
         }
 
         #region IDisposable Members
@@ -168,6 +169,16 @@ namespace EVTADOR.VIRTUi.UI
                 if (disposing)
                 {
                     if (this.m_mousePositionTimer != null) this.m_mousePositionTimer.Dispose();
+
+                    // The host lives on, so the handlers the constructor added come off it.
+                    if (this.m_control != null)
+                    {
+                        this.m_control.MouseDown -= container_MouseDown;
+                        this.m_control.MouseUp -= container_MouseUp;
+                        this.m_control.MouseMove -= container_MouseMove;
+                        this.m_control.MouseLeave -= m_control_MouseLeave;
+                        this.m_control.Paint -= Render;
+                    }
 
                     GC.SuppressFinalize(this);
                 }

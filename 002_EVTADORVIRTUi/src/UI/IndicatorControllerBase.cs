@@ -205,9 +205,10 @@ namespace EVTADOR.VIRTUi.UI
                 m_iView.ZeroButton.MouseOver += delegate(object sender, EventArgs e) { SetFrontPanelButtonMouseOverCursor(); };
                 m_iView.ZeroButton.MouseLeave += delegate(object sender, EventArgs e) { SetFrontPanelButtonMouseLeaveCursor(); };
 
-				// SystemEvents is static, so this subscription lasts until it is removed and holds
-				// a reference to the controller.
+				// SystemEvents is static, so this subscription holds a reference to the controller
+				// until it is removed, which happens when the view is disposed.
 				SystemEvents.PowerModeChanged += SystemEvents_PowerModeChanged;
+				ViewWin.Disposed += delegate(object sender, EventArgs e) { SystemEvents.PowerModeChanged -= SystemEvents_PowerModeChanged; };
             }
             finally
             {

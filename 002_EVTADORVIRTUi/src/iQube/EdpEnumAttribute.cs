@@ -68,7 +68,9 @@ namespace EVTADOR.VIRTUi.iQube
 		public static string FromType(object o)
 		{
 			Type t = o.GetType();
-			return ((EdpEnumAttribute)t.GetCustomAttributes(typeof(EdpEnumAttribute), false)[0]).EdpCommandText;
+			// Null when the enum type carries no such attribute.
+			object[] attributes = t.GetCustomAttributes(typeof(EdpEnumAttribute), false);
+			return attributes.Length > 0 ? ((EdpEnumAttribute)attributes[0]).EdpCommandText : null;
 		}
 
 		/// <summary>

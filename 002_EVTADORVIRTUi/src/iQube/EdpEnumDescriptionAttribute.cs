@@ -67,7 +67,9 @@ namespace EVTADOR.VIRTUi.iQube
         public static string FromType(object o)
 		{
 			Type t = o.GetType();
-			return ((EdpEnumDescriptionAttribute)t.GetCustomAttributes(typeof(EdpEnumDescriptionAttribute), false)[0]).Description;
+			// Null when the enum type carries no such attribute.
+			object[] attributes = t.GetCustomAttributes(typeof(EdpEnumDescriptionAttribute), false);
+			return attributes.Length > 0 ? ((EdpEnumDescriptionAttribute)attributes[0]).Description : null;
 		}
 
         /// <summary>

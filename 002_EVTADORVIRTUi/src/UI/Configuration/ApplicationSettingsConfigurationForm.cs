@@ -98,8 +98,8 @@ namespace EVTADOR.VIRTUi.UI.Configuration
 			minimizeToTrayCheck.Checked = m_settings.MinimizeToTray;
 
 			// These run after minimizeToTrayCheck.Checked is set, so they override what its
-			// CheckedChanged handler just set.
-			startMinimizedCheck.Enabled = allowMinimizeCheck.Checked;
+			// CheckedChanged handler just set, and keep start-minimized off while tray is checked.
+			startMinimizedCheck.Enabled = allowMinimizeCheck.Checked && !minimizeToTrayCheck.Checked;
 			minimizeToTrayCheck.Enabled = allowMinimizeCheck.Checked;
 
 			// Setting startMinimizedCheck.Checked here fires its handler, which disables the tray

@@ -639,20 +639,26 @@ namespace EVTADOR.VIRTUi.UI.Normal
                     }
                 }
 
+                // The settings manager lives on, so it must stop calling this control.
+                if( m_settingsManager != null )
+                {
+                    m_settingsManager.SettingsChanged -= m_settingsManager_SettingsChanged;
+                }
+
                 // Fonts, brushes and pens are GDI objects created by the constructors and released
-                // only here.
-                m_displayFont.Dispose();
+                // only here. The designer constructor creates only the three Tahoma fonts.
+                m_displayFont?.Dispose();
                 m_twelvePoint.Dispose();
                 m_tenPoint.Dispose();
                 m_eightPoint.Dispose();
-                m_virtuiOrangeBrush.Dispose();
-                m_displayColorBrush.Dispose();
-                m_redBrush.Dispose();
-                m_lightGreyBrush.Dispose();
-                m_whiteBrush.Dispose();
-                m_virtuiOrangePen.Dispose();
-                m_dimGrayPen.Dispose();
-                m_grayPen.Dispose();
+                m_virtuiOrangeBrush?.Dispose();
+                m_displayColorBrush?.Dispose();
+                m_redBrush?.Dispose();
+                m_lightGreyBrush?.Dispose();
+                m_whiteBrush?.Dispose();
+                m_virtuiOrangePen?.Dispose();
+                m_dimGrayPen?.Dispose();
+                m_grayPen?.Dispose();
             }
 
             base.Dispose( disposing );
