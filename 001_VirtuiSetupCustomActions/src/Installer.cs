@@ -63,17 +63,11 @@ namespace VirtuiSetupCustomActions
 			{
 				try 
 				{
-					// When the source already exists it is deleted rather than kept, so this step
-					// alternates: one run creates it, the next removes it.
+					// A source left by an earlier install is kept, so installing again, repairing or
+					// upgrading leaves the application its event log source.
 					if (!EventLog.SourceExists(EVENT_LOG_SOURCE, "."))
 					{
 						EventLog.CreateEventSource(EVENT_LOG_SOURCE,"Application");
-					}
-					else
-					{
-						// CreateEventSource isn't reporting an error if the partition is full when the service is installed
-						// so we'll double check and remove it.
-						EventLog.DeleteEventSource(EVENT_LOG_SOURCE,".");
 					}
 				}
 				catch (Exception ex)
