@@ -163,6 +163,7 @@ namespace EVTADOR.VIRTUi
                             {
                                 // We wrote at least one line already, so send these remaining characters
                                 // to the next page
+                                format.Dispose();
                                 break;
                             }
                             // Not even a whole page holds it: print the characters that fit and send
@@ -170,12 +171,14 @@ namespace EVTADOR.VIRTUi
                             g.DrawString(m_lines[m_currentLine].Substring(0, charactersOnPage), m_bodyFont, m_defaultBrush,
                                 new RectangleF(new PointF(bodyRect.Left, bodyYPos), layoutSize), format);
                             m_lines[m_currentLine] = m_lines[m_currentLine].Substring(charactersOnPage);
+                            format.Dispose();
                             break;
                         }
                         
                         // We've got enough room for this line, print it
                         g.DrawString(m_lines[m_currentLine], m_bodyFont, m_defaultBrush,
                             new RectangleF(new PointF(bodyRect.Left, bodyYPos), layoutSize), format);
+                        format.Dispose();
                        
                         // Increase current rectangle line
                         currentRectLine += linesPerBody;
@@ -236,6 +239,7 @@ namespace EVTADOR.VIRTUi
                 format.LineAlignment = StringAlignment.Far;
                 g.DrawString("Page" + m_currentPage.ToString(),
                     m_headerFont, m_defaultBrush, textRect, format);
+                format.Dispose();
             }
             finally
             {
@@ -259,6 +263,7 @@ namespace EVTADOR.VIRTUi
                 format.LineAlignment = StringAlignment.Far;
                 g.DrawString("VIRTUi2 Weigh Ticket",
                     m_headerFont, m_defaultBrush, textRect, format);
+                format.Dispose();
             }
             finally
             {

@@ -56,7 +56,9 @@ namespace EVTADOR.VIRTUi.Net
             try
             {
                 // The socket arrives already connected. TcpClient sets Active itself only when it
-                // makes the connection, so it is set by hand here.
+                // makes the connection, so it is set by hand here. The socket the base constructor
+                // made is closed first.
+                Client.Close();
                 Client = socket;
                 base.Active = true;
             }

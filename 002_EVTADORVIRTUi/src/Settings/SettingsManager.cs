@@ -111,12 +111,14 @@ namespace EVTADOR.VIRTUi.Settings
                 try
                 {
 
-                    m_userSettings.Save();
-                    m_formatSettings.Save();
-                    m_commSettings.Save();
+                    bool saved = m_userSettings.Save();
+                    saved &= m_formatSettings.Save();
+                    saved &= m_commSettings.Save();
 
-                    // The event fires only if every child save returned without throwing. A child
-                    // that returns false still counts as saved.
+                    // The event fires only if every child save succeeded; each child is still
+                    // saved when one before it fails.
+                    if (!saved)
+                        return false;
                     OnSettingsChanged(EventArgs.Empty);
                 }
                 catch

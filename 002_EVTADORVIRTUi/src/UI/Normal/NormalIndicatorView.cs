@@ -423,7 +423,12 @@ namespace EVTADOR.VIRTUi.UI.Normal
                 g.DrawString(": 10000", m_tahomaEight, Brushes.LightGray, 318, 40);
                 g.DrawString(Resources.NTEPCCNumber, m_tahomaEight, Brushes.LightGray, 470, 40);
                 g.DrawString(String.Format(Resources.ManufacturerModelName),m_tahomaEleven,Brushes.WhiteSmoke,372,13);
+                g.Dispose();
+                // The background of the layout before is released once replaced.
+                var previousBitmap = mainDrawingSurface.Image;
                 mainDrawingSurface.Image = bitmap;
+                if (previousBitmap != null)
+                    previousBitmap.Dispose();
 
             }
             finally
@@ -509,9 +514,14 @@ namespace EVTADOR.VIRTUi.UI.Normal
                 m_logger.Info("Entering NormalIndicatorView_FormClosing");
             try
             {
-                // This unsubscribes the handler added in Load, so the indicator no longer holds on
-                // to a closed form.
+                // This unsubscribes the handlers added in Load and UpdateCurrentScale, so the
+                // indicator and its scale no longer hold on to a closed form.
                 Indicator.CommunicationsError -= Indicator_CommunicationsError;
+                if (m_currentScale != null)
+                {
+                    m_currentScale.WeightAvailable -= m_currentScale_WeightAvailable;
+                    m_currentScale.KeyedTareRequired -= m_currentScale_KeyedTareRequired;
+                }
             }
             finally
             {

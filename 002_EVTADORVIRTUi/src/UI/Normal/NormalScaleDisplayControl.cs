@@ -266,9 +266,12 @@ namespace EVTADOR.VIRTUi.UI.Normal
                 if ( InvokeRequired == false )
                 {
                     // Color, font and brush are rebuilt from FormatSettings on the UI thread, and
-                    // Invalidate then repaints the weight and units with them.
+                    // Invalidate then repaints the weight and units with them. The font and brush
+                    // they replace are released.
                     m_displayColor = Color.FromName( m_settingsManager.FormatSettings.DisplayColor );
                     var fontStyle = (FontStyle)Enum.Parse( typeof( FontStyle ), m_settingsManager.FormatSettings.FontStyle );
+                    m_displayFont?.Dispose();
+                    m_displayColorBrush?.Dispose();
                     m_displayFont = new Font( m_settingsManager.FormatSettings.FontName, m_settingsManager.FormatSettings.FontSize, fontStyle );
                     m_displayColorBrush = new SolidBrush( m_displayColor );
 
