@@ -209,7 +209,7 @@ namespace Tests
 			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			string file = Path.Combine(folder, "users.xml");
-			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../001_VirtuiSetupCustomActions/users.xml"), file);
+			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../VirtuiSetupCustomActions/users.xml"), file);
 			XMLLogon logon = new XMLLogon();
 			string[] roles;
 			try

@@ -365,7 +365,7 @@ namespace Tests
 			MemoryStream msp = new MemoryStream();
 			using (var cs = new Cryptography("CONFIGURATION_LAUNCH_KEY_PLACEHOLDER").WrapStreamForEncryption(msp))
 				new BinaryFormatter().Serialize(cs, Security.CurrentPrincipal);
-			string exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../002_EVTADORVIRTUi/bin/Debug/net48/virtuiconfiguration.exe"));
+			string exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../EVTADOR.VIRTUi/bin/Debug/net48/virtuiconfiguration.exe"));
 			ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + exe + "\" " + Convert.ToBase64String(msp.ToArray())) { UseShellExecute = false, RedirectStandardOutput = true };
 			using (Process process = Process.Start(start))
 			{
