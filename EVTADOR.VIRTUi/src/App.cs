@@ -148,21 +148,21 @@ namespace EVTADOR.VIRTUi
                 IIndicatorView initialView;
                 switch (iView)
                 {
-                    case 0:
+                    case Settings.ApplicationSettings.START_DEFAULTVIEW:
                         //normal
                         initialView = m_container.Resolve("NormalIndicatorView", typeof(IIndicatorView)) as IIndicatorView;
                         break;
-                    case 1:
+                    case Settings.ApplicationSettings.START_SMALLVIEW:
                         //minimal
                         initialView = m_container.Resolve("SmallIndicatorView", typeof(IIndicatorView)) as IIndicatorView;
                         break;
-                    case 2:
+                    case Settings.ApplicationSettings.START_DEFAULTVIEW_MINIMIZED:
                         //normal minimized
                         initialView = m_container.Resolve("NormalIndicatorView", typeof(IIndicatorView)) as IIndicatorView;
                         if (minimized)
                             initialView.WindowState = FormWindowState.Minimized;
                         break;
-                    case 3:
+                    case Settings.ApplicationSettings.START_SMALLVIEW_MINIMIZED:
                         //minimal minimized
                         initialView = m_container.Resolve("SmallIndicatorView", typeof(IIndicatorView)) as IIndicatorView;
                         if (minimized)
@@ -188,12 +188,12 @@ namespace EVTADOR.VIRTUi
         /// <summary>
         /// Reports an unhandled exception to the user and the log
         /// </summary>
-        /// <param name="o">Thrown Exception</param>
-        private static void HandleUnhandledException(object o)
+        /// <param name="exceptionObject">Thrown Exception</param>
+        private static void HandleUnhandledException(object exceptionObject)
         {
             try
             {
-                Exception exception = o as Exception;
+                Exception exception = exceptionObject as Exception;
                 if (exception != null)
                 {
                     string errorDescription = string.Format(CultureInfo.InstalledUICulture, Properties.Resources.AnErrorHasOccurred,
@@ -208,8 +208,8 @@ namespace EVTADOR.VIRTUi
                 else
                 {
                     //no exception reported, just a string
-                    Console.WriteLine("Exception = " + o.GetType()?.ToString());
-                    Console.WriteLine("FullText = " + o.ToString());
+                    Console.WriteLine("Exception = " + exceptionObject.GetType()?.ToString());
+                    Console.WriteLine("FullText = " + exceptionObject.ToString());
 
                     Environment.Exit(1);
                 }
@@ -302,7 +302,7 @@ namespace EVTADOR.VIRTUi
         /// <summary>
         /// Hooks the onGuiUnhandedException of the Application
         /// </summary>
-        private static void OnGuiUnhandedException(object sender, System.Threading.ThreadExceptionEventArgs e)
+        private static void OnGuiUnhandledException(object sender, System.Threading.ThreadExceptionEventArgs e)
         {
             App.HandleUnhandledException(e.Exception);
         }
@@ -438,7 +438,7 @@ namespace EVTADOR.VIRTUi
 
                 // Need to do this so that unhandled exceptions (conditions that we did not expect) get passed to our
                 // exception handlers.
-                System.Windows.Forms.Application.ThreadException += new ThreadExceptionEventHandler(OnGuiUnhandedException);
+                System.Windows.Forms.Application.ThreadException += new ThreadExceptionEventHandler(OnGuiUnhandledException);
                 AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(OnUnhandledException);
 
                 // Off we go...

@@ -207,10 +207,10 @@ namespace EVTADOR.VIRTUi.Net
             // logged and dropped), 2 and 3
             // passed to the event args in swapped order, 4 the '?'-separated list of "key!value"
             // pairs, 5 a trailing field.
-            string[] splitByDelimPound = message.Split('|');
+            string[] splitByPipe = message.Split('|');
             // Example: "3!1.5?7!0.25?" gives {3: 1.5, 7: 0.25}; the empty piece after the final
             // '?' is skipped by the length check.
-            string[] splitDiags = splitByDelimPound[4].Split('?');
+            string[] splitDiags = splitByPipe[4].Split('?');
             Dictionary<int, double> valuesDictionary = new Dictionary<int, double>();
             foreach (string diag in splitDiags)
             {
@@ -234,16 +234,16 @@ namespace EVTADOR.VIRTUi.Net
                 }
             }
             int scaleNumber;
-            if (!Int32.TryParse(splitByDelimPound[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out scaleNumber))
+            if (!Int32.TryParse(splitByPipe[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out scaleNumber))
             {
                 m_logger.Error("Diagnostic Packet Parse Error: " + message);
                 return;
             }
             OnDiagnosticStateChanged(new DiagnosticStateChangedEventArgs(scaleNumber,
-                                                                         splitByDelimPound[3],
-                                                                         splitByDelimPound[2],
+                                                                         splitByPipe[3],
+                                                                         splitByPipe[2],
                                                                          valuesDictionary,
-                                                                         splitByDelimPound[5]));
+                                                                         splitByPipe[5]));
         }
         private void HandleEnabledScalesPacket(string message)
         {

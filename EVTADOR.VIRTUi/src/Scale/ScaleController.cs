@@ -39,7 +39,7 @@ namespace EVTADOR.VIRTUi.Scale
         private string m_secLabel = "";
         private object m_updateLock = new object();
         private object SnapshotLock = new object();
-        private int updateCount;
+        private int m_lastUpdateTime;
 
         #endregion
 
@@ -347,13 +347,13 @@ namespace EVTADOR.VIRTUi.Scale
                 // since weight packets are sent to the Android device at a 5hz rate 
                 // we are capping the rate at which we parse/send up the weight as 
                 // weight for display is not required to work at that rate
-                if (Winmm.TimeGetTime() - updateCount > 200)
+                if (Winmm.TimeGetTime() - m_lastUpdateTime > 200)
                 {
                     // cache the most recent snapshot
                     this.Snapshot = snapshot;
                     // The time is stored after the snapshot is cached, so the next gate is
                     // measured from publication and not from packet arrival.
-                    updateCount = Winmm.TimeGetTime();
+                    m_lastUpdateTime = Winmm.TimeGetTime();
                     // pass the weight along to the lighting system
                     OnWeightAvailable(true, new WeightAvailableEventArgs(snapshot));
                 }

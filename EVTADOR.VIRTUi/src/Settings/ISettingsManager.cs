@@ -11,7 +11,7 @@ namespace EVTADOR.VIRTUi.Settings
     /// Has the same shape as EventHandler; SettingsChanged below is declared with EventHandler, not
     /// with this delegate.
     /// </summary>
-    public delegate void SettingsChangedEventHander(object sender, System.EventArgs e);
+    public delegate void SettingsChangedEventHandler(object sender, System.EventArgs e);
 
     /// <summary>
     /// Defines a setting manager for VIRTUi settings.

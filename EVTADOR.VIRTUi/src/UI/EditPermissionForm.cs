@@ -127,16 +127,16 @@ namespace EVTADOR.VIRTUi.UI
 				// constructor argument.
 				XMLLogonUserManager xlum = m_kernel.Resolve<XMLLogonUserManager>(parms);
 				String resource;
-				String[] resources = xlum.GetRolesForResource(m_resourceID, out resource);
+				String[] roles = xlum.GetRolesForResource(m_resourceID, out resource);
 				resourceLabel.Text = resource;
 				// Sorting is required because BinarySearch gives correct results only on a sorted
 				// array.
-				Array.Sort(resources);
+				Array.Sort(roles);
 				// Setting Administrator here also passes through the ItemCheck handler, which
 				// forces it checked regardless of the search result.
-				allowedRoles.SetItemChecked(ADMIN_INDEX, Array.BinarySearch(resources, VirtuiRoles.Roles.Administrator.ToString()) >= 0);
-				allowedRoles.SetItemChecked(ADMIN_INDEX + 1, Array.BinarySearch(resources, VirtuiRoles.Roles.Dealer.ToString()) >= 0);
-				allowedRoles.SetItemChecked(ADMIN_INDEX + 2, Array.BinarySearch(resources, VirtuiRoles.Roles.User.ToString()) >= 0);						
+				allowedRoles.SetItemChecked(ADMIN_INDEX, Array.BinarySearch(roles, VirtuiRoles.Roles.Administrator.ToString()) >= 0);
+				allowedRoles.SetItemChecked(ADMIN_INDEX + 1, Array.BinarySearch(roles, VirtuiRoles.Roles.Dealer.ToString()) >= 0);
+				allowedRoles.SetItemChecked(ADMIN_INDEX + 2, Array.BinarySearch(roles, VirtuiRoles.Roles.User.ToString()) >= 0);						
 			}
 			finally
 			{

@@ -33,8 +33,8 @@ namespace EVTADOR.VIRTUi.iQube
 				object enumMember = Enum.Parse(enumType, enumString ,true);
 				// Every member of enumType must carry this attribute, or FromMember throws before
 				// the search ends.
-				string treeIdText = EdpEnumAttribute.FromMember(enumMember);
-				if (string.Compare(treeIdText, newValue, true, CultureInfo.InvariantCulture) == 0)
+				string commandText = EdpEnumAttribute.FromMember(enumMember);
+				if (string.Compare(commandText, newValue, true, CultureInfo.InvariantCulture) == 0)
 				{
 					returnValue = enumMember; 
 					break;

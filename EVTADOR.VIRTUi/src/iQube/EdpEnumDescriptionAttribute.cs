@@ -34,8 +34,8 @@ namespace EVTADOR.VIRTUi.iQube
 				object enumMember = Enum.Parse(enumType, enumString ,true);
 				// Every member of enumType must carry this attribute, otherwise the array index
 				// inside FromMember throws.
-				string treeIdText = EdpEnumDescriptionAttribute.FromMember(enumMember);
-				if (string.Compare(treeIdText, newValue, true, CultureInfo.InvariantCulture) == 0)
+				string description = EdpEnumDescriptionAttribute.FromMember(enumMember);
+				if (string.Compare(description, newValue, true, CultureInfo.InvariantCulture) == 0)
 				{
 					returnValue = enumMember; 
 					break;

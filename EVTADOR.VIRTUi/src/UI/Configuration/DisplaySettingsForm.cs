@@ -123,8 +123,7 @@ namespace EVTADOR.VIRTUi.UI.Configuration
 				// Runs whenever SelectedIndex changes, including the assignment in LoadData, so
 				// the sample takes the stored colour before the user touches the list. An index of
 				// -1 here throws.
-				Color color = Color.FromName((string)FontColor.Items[FontColor.SelectedIndex]);
-				Sample.ForeColor = color;
+				Sample.ForeColor = Color.FromName((string)FontColor.Items[FontColor.SelectedIndex]);
 			}
 			finally
 			{
@@ -154,8 +153,7 @@ namespace EVTADOR.VIRTUi.UI.Configuration
 				// "Bold, Italic", the form FontStyle.ToString produces in Save; any other text
 				// makes Enum.Parse throw.
 				FontStyle fs = (FontStyle)Enum.Parse(typeof(FontStyle), m_settingsManager.FormatSettings.FontStyle);
-				Font newFont = new Font(m_settingsManager.FormatSettings.FontName, m_settingsManager.FormatSettings.FontSize, fs);
-				Sample.Font = newFont;
+				Sample.Font = new Font(m_settingsManager.FormatSettings.FontName, m_settingsManager.FormatSettings.FontSize, fs);
 				FontEdit.Text = m_settingsManager.FormatSettings.FontName + string.Format(
 					CultureInfo.CurrentCulture,
 					", {0:f0}, {1}",
@@ -210,9 +208,9 @@ namespace EVTADOR.VIRTUi.UI.Configuration
 		/// Categories must be added before ShowFirstConfigurationItem so there is an item to show;
 		/// LoadData runs last, after the panels are in place.
 		/// </summary>
-		private void ScaleSettingsForm_Load(object sender, EventArgs e)
+		private void DisplaySettingsForm_Load(object sender, EventArgs e)
 		{
-			if (m_logger.IsInfoEnabled) m_logger.Info("Entering ScaleSettingsForm_Load");
+			if (m_logger.IsInfoEnabled) m_logger.Info("Entering DisplaySettingsForm_Load");
 			try
 			{
 				TreeNode node = AddCategoryNode(Resources.Formatting);
@@ -227,7 +225,7 @@ namespace EVTADOR.VIRTUi.UI.Configuration
 			}
 			finally
 			{
-				if (m_logger.IsInfoEnabled) m_logger.Info("Exiting ScaleSettingsForm_Load");
+				if (m_logger.IsInfoEnabled) m_logger.Info("Exiting DisplaySettingsForm_Load");
 			}
 		}
 
@@ -412,7 +410,7 @@ namespace EVTADOR.VIRTUi.UI.Configuration
 			this.Controls.Add(this.displayFormattingPanel);
 			this.Name = "DisplaySettingsForm";
 			this.Text = "Display Configuration";
-			this.Load += new System.EventHandler(this.ScaleSettingsForm_Load);
+			this.Load += new System.EventHandler(this.DisplaySettingsForm_Load);
 			this.Controls.SetChildIndex(this.displayFormattingPanel, 0);
 			this.Controls.SetChildIndex(this.frontPanelKeysPanel, 0);
 			this.Controls.SetChildIndex(this.defaultPanel, 0);

@@ -133,7 +133,7 @@ namespace EVTADOR.VIRTUi.UI.Normal
           form.ApplicationName = Properties.Resources.VIRTUi;
           form.ApplicationVersion = Application.ProductVersion;
           form.SecondaryInfo = Properties.Resources.NTEPCCNumber;
-          form.Logo = (Image)Properties.Resources.logo_48;
+          form.Logo = Properties.Resources.logo_48;
           form.ShowDialog(m_view);
           form.Refresh();
         }
@@ -439,7 +439,7 @@ namespace EVTADOR.VIRTUi.UI.Normal
         // The current principal is serialized, encrypted and passed on the command line, so the
         // configuration tool starts with the same logged-in identity. The tool must use the same
         // key and formatter to read it.
-        IPrincipal p = m_kernel.Resolve<ISecurityManager>().CurrentPrincipal;
+        IPrincipal principal = m_kernel.Resolve<ISecurityManager>().CurrentPrincipal;
         String encodedString;
         using (MemoryStream msp = new MemoryStream())
         {
@@ -448,7 +448,7 @@ namespace EVTADOR.VIRTUi.UI.Normal
           using (var cs = new Cryptography("CONFIGURATION_LAUNCH_KEY_PLACEHOLDER").WrapStreamForEncryption(msp))
           {
             BinaryFormatter bf = new BinaryFormatter();
-            bf.Serialize(cs, p);
+            bf.Serialize(cs, principal);
           }
           // Base64 keeps the encrypted bytes as a single command-line argument with no quotes or
           // spaces. For example, 3 bytes become 4 characters.

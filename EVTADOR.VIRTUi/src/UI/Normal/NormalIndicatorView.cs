@@ -615,7 +615,7 @@ namespace EVTADOR.VIRTUi.UI.Normal
             Infragistics.Win.UltraWinStatusBar.UltraStatusPanel statusPanel4 = new Infragistics.Win.UltraWinStatusBar.UltraStatusPanel();
             Infragistics.Win.UltraWinStatusBar.UltraStatusPanel statusPanel5 = new Infragistics.Win.UltraWinStatusBar.UltraStatusPanel();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(NormalIndicatorView));
-            Infragistics.Win.Appearance ultraDesktopAlerIcon = new Infragistics.Win.Appearance();
+            Infragistics.Win.Appearance ultraDesktopAlertIcon = new Infragistics.Win.Appearance();
             System.Configuration.AppSettingsReader settingsReader1 = new System.Configuration.AppSettingsReader();
             this.logonStatus = new System.Windows.Forms.PictureBox();
             this.openFileDialog = new System.Windows.Forms.OpenFileDialog();
@@ -919,10 +919,10 @@ namespace EVTADOR.VIRTUi.UI.Normal
             this.aboutToolStripMenuItem.Size = new System.Drawing.Size(193, 22);
             this.aboutToolStripMenuItem.Text = "&About...";
             // 
-            // ultraDesktopAlerIcon
+            // ultraDesktopAlertIcon
             // 
-            ultraDesktopAlerIcon.Image = global::EVTADOR.VIRTUi.Properties.Resources.help_16;
-            this.ultraDesktopAlert.CaptionAreaAppearance = ultraDesktopAlerIcon;
+            ultraDesktopAlertIcon.Image = global::EVTADOR.VIRTUi.Properties.Resources.help_16;
+            this.ultraDesktopAlert.CaptionAreaAppearance = ultraDesktopAlertIcon;
             this.ultraDesktopAlert.MultipleWindowDisplayStyle = Infragistics.Win.Misc.MultipleWindowDisplayStyle.Vertical;
             this.ultraDesktopAlert.Style = Infragistics.Win.Misc.DesktopAlertStyle.Office2007;
             this.ultraDesktopAlert.UseOsThemes = Infragistics.Win.DefaultableBoolean.True;
