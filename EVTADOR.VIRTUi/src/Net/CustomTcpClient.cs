@@ -36,7 +36,7 @@ namespace EVTADOR.VIRTUi.Net
         /// <returns>
         /// The underlying System.Net.Sockets.Socket.
         /// </returns>
-        public new Socket Socket
+        public Socket Socket
         {
             // Returns the same object as base.Client; Connection reaches the socket only through
             // this property.

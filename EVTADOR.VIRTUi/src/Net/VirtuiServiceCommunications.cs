@@ -823,8 +823,7 @@ namespace EVTADOR.VIRTUi.Net
 
             try
             {
-                var messageAsBytes = encoding.GetBytes(message);
-                Send(messageAsBytes);
+                Send(encoding.GetBytes(message));
             }
             finally
             {

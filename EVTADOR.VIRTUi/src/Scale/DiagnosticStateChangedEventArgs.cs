@@ -121,8 +121,7 @@ namespace EVTADOR.VIRTUi.Scale
             get
             {
                 var retVal = "";
-                var state = m_newDiagnosticState;
-                switch (state)
+                switch (m_newDiagnosticState)
                 {
                     case "C":
                         {
@@ -134,12 +133,12 @@ namespace EVTADOR.VIRTUi.Scale
                                 // Each ';' group is "scale cell cell ...". For example, "1 2 4; 3
                                 // 1" lists scale 1 cells 2 and 4, then scale 3 cell 1.
                                 string[] scaleAndCell = m_additionalContextData.Split(';');
-                                for (int scaleIndex = 0; scaleIndex < scaleAndCell.Length; (scaleIndex)++)
+                                for (int scaleIndex = 0; scaleIndex < scaleAndCell.Length; scaleIndex++)
                                 {
                                     var data = (scaleAndCell[scaleIndex].TrimStart()).Split(' ');
                                     // Starts at index 1 because data[0] is the scale. A group with
                                     // only a scale number adds just the blank separator line.
-                                    for (int cellIndex = 1; cellIndex < data.Length; (cellIndex)++)
+                                    for (int cellIndex = 1; cellIndex < data.Length; cellIndex++)
                                     {
                                         sb.AppendFormat("Scale:{0}  Cell:{1}\r\n", data[0], data[cellIndex]);
                                     }
@@ -160,7 +159,7 @@ namespace EVTADOR.VIRTUi.Scale
                             // after a trailing '?' fails the length checks and adds only a blank
                             // line.
                             string[] boardAndVoltage = m_additionalContextData.Split('?');
-                            for (int boardIndex = 0; boardIndex < boardAndVoltage.Length; (boardIndex)++)
+                            for (int boardIndex = 0; boardIndex < boardAndVoltage.Length; boardIndex++)
                             {
                                 string[] data = boardAndVoltage[boardIndex].Split('!');
                                 if (data.Length >= 2 && data[0].Length > 0)
@@ -178,7 +177,7 @@ namespace EVTADOR.VIRTUi.Scale
                             // This uses the same "board!voltage?" layout as the power case, and it
                             // has no "OK" shortcut.
                             string[] boardAndVoltage = m_additionalContextData.Split('?');
-                            for (int boardIndex = 0; boardIndex < boardAndVoltage.Length; (boardIndex)++)
+                            for (int boardIndex = 0; boardIndex < boardAndVoltage.Length; boardIndex++)
                             {
                                 string[] data = boardAndVoltage[boardIndex].Split('!');
                                 if (data.Length >= 2 && data[0].Length > 0)
@@ -196,7 +195,7 @@ namespace EVTADOR.VIRTUi.Scale
                             if (!m_additionalContextData.Contains("OK"))
                             {
                                 string[] failures = m_additionalContextData.Split(';');
-                                for (int failureIndex = 0; failureIndex < failures.Length; (failureIndex)++)
+                                for (int failureIndex = 0; failureIndex < failures.Length; failureIndex++)
                                 {
                                     var data = (failures[failureIndex].TrimStart()).Split(' ');
                                     // Each failure is "device hardwareId". Groups with fewer than
@@ -222,7 +221,7 @@ namespace EVTADOR.VIRTUi.Scale
                                 // Each group is "scale range cell:weight ...". Every token from
                                 // index 2 on must contain ':', or indexing [1] throws.
                                 string[] scaleRange = m_additionalContextData.Split(';');
-                                for (int scaleIndex = 0; scaleIndex < scaleRange.Length; (scaleIndex)++)
+                                for (int scaleIndex = 0; scaleIndex < scaleRange.Length; scaleIndex++)
                                 {
                                     var data = (scaleRange[scaleIndex].TrimStart()).Split(' ');
                                     // A group with only a scale and range is skipped entirely,
@@ -231,7 +230,7 @@ namespace EVTADOR.VIRTUi.Scale
                                     {
                                         sb.AppendFormat("Scale:{0} Range:{1}\r\n", data[0], data[1]);
                                         sb.Append("----------------------------\r\n");
-                                        for (int cellAndWeightIndex = 2; cellAndWeightIndex < data.Length; (cellAndWeightIndex)++)
+                                        for (int cellAndWeightIndex = 2; cellAndWeightIndex < data.Length; cellAndWeightIndex++)
                                         {
                                             var cellAndWeight = data[cellAndWeightIndex].Split(':');
                                             sb.AppendFormat("Cell:{0} Approximate Weight:{1}\r\n", cellAndWeight[0], cellAndWeight[1]);
@@ -253,7 +252,7 @@ namespace EVTADOR.VIRTUi.Scale
                             if (!m_additionalContextData.Contains("OK"))
                             {
                                 string[] scaleThresholdAndCellValues = m_additionalContextData.Split(';');
-                                for (int scaleIndex = 0; scaleIndex < scaleThresholdAndCellValues.Length; (scaleIndex)++)
+                                for (int scaleIndex = 0; scaleIndex < scaleThresholdAndCellValues.Length; scaleIndex++)
                                 {
                                     var data = (scaleThresholdAndCellValues[scaleIndex].TrimStart()).Split(' ');
                                     if (data.Length >= 3)
@@ -274,7 +273,7 @@ namespace EVTADOR.VIRTUi.Scale
                                     {
                                         sb.AppendFormat("Scale:{0} Threshold:{1}\r\n", data[0], data[1]);
                                         sb.Append("----------------------------\r\n");
-                                        sb.Append(("No Overloaded Cells.\r\n"));
+                                        sb.Append("No Overloaded Cells.\r\n");
                                     }
                                     sb.Append("\r\n");
                                 }
@@ -292,7 +291,7 @@ namespace EVTADOR.VIRTUi.Scale
                             if (!m_additionalContextData.Contains("OK"))
                             {
                                 string[] scaleThresholdAndCellValues = m_additionalContextData.Split(';');
-                                for (int scaleIndex = 0; scaleIndex < scaleThresholdAndCellValues.Length; (scaleIndex)++)
+                                for (int scaleIndex = 0; scaleIndex < scaleThresholdAndCellValues.Length; scaleIndex++)
                                 {
                                     var data = (scaleThresholdAndCellValues[scaleIndex].TrimStart()).Split(' ');
                                     if (data.Length >= 3)
@@ -323,7 +322,7 @@ namespace EVTADOR.VIRTUi.Scale
                             if (!m_additionalContextData.Contains("OK"))
                             {
                                 string[] scaleThresholdAndCellValues = m_additionalContextData.Split(';');
-                                for (int scaleIndex = 0; scaleIndex < scaleThresholdAndCellValues.Length; (scaleIndex)++)
+                                for (int scaleIndex = 0; scaleIndex < scaleThresholdAndCellValues.Length; scaleIndex++)
                                 {
                                     var data = (scaleThresholdAndCellValues[scaleIndex].TrimStart()).Split(' ');
                                     if (data.Length >= 3)
@@ -342,7 +341,7 @@ namespace EVTADOR.VIRTUi.Scale
                                     {
                                         sb.AppendFormat("Scale:{0} Threshold:{1}\r\n", data[0], data[1]);
                                         sb.Append("----------------------------\r\n");
-                                        sb.Append(("No Underloaded Cells.\r\n"));
+                                        sb.Append("No Underloaded Cells.\r\n");
                                     }
                                     sb.Append("\r\n");
                                 }
@@ -360,7 +359,7 @@ namespace EVTADOR.VIRTUi.Scale
                             if (!m_additionalContextData.Contains("OK"))
                             {
                                 string[] scaleThresholdAndCellValues = m_additionalContextData.Split(';');
-                                for (int scaleIndex = 0; scaleIndex < scaleThresholdAndCellValues.Length; (scaleIndex)++)
+                                for (int scaleIndex = 0; scaleIndex < scaleThresholdAndCellValues.Length; scaleIndex++)
                                 {
                                     var data = (scaleThresholdAndCellValues[scaleIndex].TrimStart()).Split(' ');
                                     if (data.Length >= 3)

@@ -66,13 +66,13 @@ namespace EVTADOR.VIRTUi.Settings
 				// Each GetSetting passes a default matching LoadDefaults, so a missing key gives
 				// the same value as a fresh install; a stored value that fails to parse jumps to
 				// the catch.
-				m_topMost = bool.Parse(persistSettings.GetSetting("appSettings", "TopMost", bool.TrueString.ToString(CultureInfo.InvariantCulture)));
-				m_titleWeight = bool.Parse(persistSettings.GetSetting("appSettings", "TitleWeight", bool.TrueString.ToString(CultureInfo.InvariantCulture)));
-				m_allowMinimize = bool.Parse(persistSettings.GetSetting("appSettings", "MinimizeBox", bool.FalseString.ToString(CultureInfo.InvariantCulture)));
+				m_topMost = bool.Parse(persistSettings.GetSetting("appSettings", "TopMost", bool.TrueString));
+				m_titleWeight = bool.Parse(persistSettings.GetSetting("appSettings", "TitleWeight", bool.TrueString));
+				m_allowMinimize = bool.Parse(persistSettings.GetSetting("appSettings", "MinimizeBox", bool.FalseString));
 				// Parsed with the invariant culture to match how SaveSettings writes it; no range
 				// check is made, so a value outside 0-3 is kept as is.
 				m_startupView = int.Parse(persistSettings.GetSetting("appSettings", "StartupView", START_DEFAULTVIEW.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
-				m_minimizeToTray = bool.Parse(persistSettings.GetSetting("appSettings", "MinimizeToTray", bool.FalseString.ToString(CultureInfo.InvariantCulture)));
+				m_minimizeToTray = bool.Parse(persistSettings.GetSetting("appSettings", "MinimizeToTray", bool.FalseString));
 				return true;
 			}
 			catch

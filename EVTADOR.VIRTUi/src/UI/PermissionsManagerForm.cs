@@ -19,7 +19,7 @@ namespace EVTADOR.VIRTUi.UI;
 /// </summary>
 public class PermissionsManagerForm : Form, IPermissionsManagerForm, IDialog
 {
-    private new IContainer? components;
+    private IContainer components;
     private CommandManager m_commandManager;
     private readonly IKernel m_kernel;
     private string m_userFileURL;

@@ -106,19 +106,19 @@ namespace EVTADOR.VIRTUi.UI.Configuration
 			// option when start-minimized is on. Values outside 0 to 3 show as 0.
 			switch (m_settings.StartupView)
 			{
-				case 0:
+				case Settings.ApplicationSettings.START_DEFAULTVIEW:
 					startSmallView.Checked = false;
 					startMinimizedCheck.Checked = false;
 					break;
-				case 1:
+				case Settings.ApplicationSettings.START_SMALLVIEW:
 					startSmallView.Checked = true;
 					startMinimizedCheck.Checked = false;
 					break;
-				case 2:
+				case Settings.ApplicationSettings.START_DEFAULTVIEW_MINIMIZED:
 					startSmallView.Checked = false;
 					startMinimizedCheck.Checked = true;
 					break;
-				case 3:
+				case Settings.ApplicationSettings.START_SMALLVIEW_MINIMIZED:
 					startSmallView.Checked = true;
 					startMinimizedCheck.Checked = true;
 					break;
@@ -204,13 +204,13 @@ namespace EVTADOR.VIRTUi.UI.Configuration
 			// StartupView packs two flags: 1 is small view, 2 is minimized, 3 is both, and 0 is
 			// neither. Minimized counts only while minimizing is allowed.
 			if ( startSmallView.Checked && !(startMinimizedCheck.Checked && allowMinimizeCheck.Checked) )
-				m_settings.StartupView = 1;
+				m_settings.StartupView = Settings.ApplicationSettings.START_SMALLVIEW;
 			else if ( (!startSmallView.Checked) && startMinimizedCheck.Checked && allowMinimizeCheck.Checked )
-				m_settings.StartupView = 2;
+				m_settings.StartupView = Settings.ApplicationSettings.START_DEFAULTVIEW_MINIMIZED;
 			else if ( startSmallView.Checked && startMinimizedCheck.Checked && allowMinimizeCheck.Checked )
-				m_settings.StartupView = 3;
+				m_settings.StartupView = Settings.ApplicationSettings.START_SMALLVIEW_MINIMIZED;
 			else
-				m_settings.StartupView = 0;
+				m_settings.StartupView = Settings.ApplicationSettings.START_DEFAULTVIEW;
 
 			m_settings.Save();
 

@@ -113,8 +113,7 @@ public class SmallIndicatorController : IndicatorControllerBase
             if (m_downPoint == Point.Empty) return;
             // The window moves by the cursor's shift from the press point, e.g. view at (100,50),
             // pressed at (10,5), cursor now at (30,8) gives (120,53).
-            var location = new Point(m_view.Left + e.X - m_downPoint.X, m_view.Top + e.Y - m_downPoint.Y);
-            m_view.Location = location;
+            m_view.Location = new Point(m_view.Left + e.X - m_downPoint.X, m_view.Top + e.Y - m_downPoint.Y);
         };
         m_view.titleBar.MouseUp += (sender, e) =>
         {

@@ -88,15 +88,15 @@ namespace EVTADOR.VIRTUi.UI.Small
             }
             // All five front-panel buttons share y = 189 and size 82 x 32, spaced about 96 pixels
             // apart starting at x = 23, in a row below the readout.
-            base.m_zero = new FrontPanelButton(this, new System.Drawing.Rectangle(new System.Drawing.Point(0x17, 0xbd), new System.Drawing.Size(0x52, 0x20)), this.toolTip);
+            base.m_zero = new FrontPanelButton(this, new System.Drawing.Rectangle(new System.Drawing.Point(23, 189), new System.Drawing.Size(82, 32)), this.toolTip);
             base.m_zero.TooltipText = "(F5)";
-            base.m_grossNet = new FrontPanelButton(this, new System.Drawing.Rectangle(new System.Drawing.Point(0x77, 0xbd), new System.Drawing.Size(0x52, 0x20)), this.toolTip);
+            base.m_grossNet = new FrontPanelButton(this, new System.Drawing.Rectangle(new System.Drawing.Point(119, 189), new System.Drawing.Size(82, 32)), this.toolTip);
             base.m_grossNet.TooltipText = "(F6)";
-            base.m_tare = new FrontPanelButton(this, new System.Drawing.Rectangle(new System.Drawing.Point(0xd8, 0xbd), new System.Drawing.Size(0x52, 0x20)), this.toolTip);
+            base.m_tare = new FrontPanelButton(this, new System.Drawing.Rectangle(new System.Drawing.Point(216, 189), new System.Drawing.Size(82, 32)), this.toolTip);
             base.m_tare.TooltipText = "(F7)";
-            base.m_units = new FrontPanelButton(this, new System.Drawing.Rectangle(new System.Drawing.Point(0x137, 0xbd), new System.Drawing.Size(0x52, 0x20)), this.toolTip);
+            base.m_units = new FrontPanelButton(this, new System.Drawing.Rectangle(new System.Drawing.Point(311, 189), new System.Drawing.Size(82, 32)), this.toolTip);
             base.m_units.TooltipText = "(F8)";
-            base.m_print = new FrontPanelButton(this, new System.Drawing.Rectangle(new System.Drawing.Point(0x197, 0xbd), new System.Drawing.Size(0x52, 0x20)), this.toolTip);
+            base.m_print = new FrontPanelButton(this, new System.Drawing.Rectangle(new System.Drawing.Point(407, 189), new System.Drawing.Size(82, 32)), this.toolTip);
             base.m_print.TooltipText = "(F9)";
 		}
 
@@ -193,11 +193,11 @@ namespace EVTADOR.VIRTUi.UI.Small
         {
             // The three window controls sit in the top-right corner at y = 10, each 22 x 19,
             // replacing the caption buttons that the borderless style removes.
-            this.switchViewButton = new FrontPanelButton(this, new System.Drawing.Rectangle(new System.Drawing.Point(0x19b, 10), new System.Drawing.Size(0x16, 0x13)), this.toolTip);
+            this.switchViewButton = new FrontPanelButton(this, new System.Drawing.Rectangle(new System.Drawing.Point(411, 10), new System.Drawing.Size(22, 19)), this.toolTip);
             this.switchViewButton.TooltipText = EVTADOR.VIRTUi.Properties.Resources.SwitchToNormalView;
-            this.minimizeButton = new FrontPanelButton(this, new System.Drawing.Rectangle(new System.Drawing.Point(0x1bb, 10), new System.Drawing.Size(0x16, 0x13)), this.toolTip);
+            this.minimizeButton = new FrontPanelButton(this, new System.Drawing.Rectangle(new System.Drawing.Point(443, 10), new System.Drawing.Size(22, 19)), this.toolTip);
             this.minimizeButton.TooltipText = EVTADOR.VIRTUi.Properties.Resources.Minimize;
-            this.closeButton = new FrontPanelButton(this, new System.Drawing.Rectangle(new System.Drawing.Point(0x1da, 10), new System.Drawing.Size(0x16, 0x13)), this.toolTip);
+            this.closeButton = new FrontPanelButton(this, new System.Drawing.Rectangle(new System.Drawing.Point(474, 10), new System.Drawing.Size(22, 19)), this.toolTip);
             this.closeButton.TooltipText = EVTADOR.VIRTUi.Properties.Resources.Close;
         }
 
