@@ -302,7 +302,7 @@ namespace EVTADOR.VIRTUi
         /// <summary>
         /// Hooks the onGuiUnhandedException of the Application
         /// </summary>
-        private static void OnGuiUnhandledException(object sender, System.Threading.ThreadExceptionEventArgs e)
+        private static void OnGuiUnhandedException(object sender, System.Threading.ThreadExceptionEventArgs e)
         {
             App.HandleUnhandledException(e.Exception);
         }
@@ -438,7 +438,7 @@ namespace EVTADOR.VIRTUi
 
                 // Need to do this so that unhandled exceptions (conditions that we did not expect) get passed to our
                 // exception handlers.
-                System.Windows.Forms.Application.ThreadException += new ThreadExceptionEventHandler(OnGuiUnhandledException);
+                System.Windows.Forms.Application.ThreadException += new ThreadExceptionEventHandler(OnGuiUnhandedException);
                 AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(OnUnhandledException);
 
                 // Off we go...
