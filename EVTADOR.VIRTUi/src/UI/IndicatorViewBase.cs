@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Windows.Forms;
 using Castle.Core;
 using Castle.MicroKernel;
 using Castle.Windsor;
@@ -195,6 +196,40 @@ namespace EVTADOR.VIRTUi.UI
 		/// </summary>
 		protected virtual void UpdateCurrentScale()
 		{
+		}
+
+		/// <summary>
+		/// Asks the user for a keyed tare on the keypad, in the units of the scale that asks.
+		/// </summary>
+		protected void m_currentScale_KeyedTareRequired(object sender, KeyedTareRequiredEventArgs e)
+		{
+			if (m_logger.IsInfoEnabled)
+				m_logger.Info("Entering m_currentScale_KeyedTareRequired");
+			try
+			{
+				using (var keypad = new Keypad(((IScaleController)sender).Snapshot.PrintableUnitsString))
+				{
+
+					// OK copies the keypad result into the event arguments. Any other dialog
+					// result sets Cancel, so the caller can drop the tare request.
+					if (keypad.ShowDialog(this) == DialogResult.OK)
+					{
+						e.Cancel = false;
+						e.ClearTare = keypad.ClearTare;
+						// Convert.ToDecimal throws FormatException on text that is not a number,
+						// and that exception reaches the event raiser.
+						e.TareValue = Convert.ToDecimal(keypad.TareValue);
+					}
+					else
+						e.Cancel = true;
+				}
+				return;
+			}
+			finally
+			{
+				if (m_logger.IsInfoEnabled)
+					m_logger.Info("Exiting m_currentScale_KeyedTareRequired");
+			}
 		}
 
 		/// <summary>

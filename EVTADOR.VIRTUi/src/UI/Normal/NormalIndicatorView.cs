@@ -438,37 +438,6 @@ namespace EVTADOR.VIRTUi.UI.Normal
             }
         }
 
-        void m_currentScale_KeyedTareRequired(object sender, KeyedTareRequiredEventArgs e)
-        {
-            if (m_logger.IsInfoEnabled)
-                m_logger.Info("Entering m_currentScale_KeyedTareRequired");
-            try
-            {
-                using (var keypad = new Keypad(m_currentScale.Snapshot.PrintableUnitsString))
-                {
-
-                    // OK copies the keypad result into the event arguments. Any other dialog
-                    // result sets Cancel, so the caller can drop the tare request.
-                    if (keypad.ShowDialog(this) == DialogResult.OK)
-                    {
-                        e.Cancel = false;
-                        e.ClearTare = keypad.ClearTare;
-                        // Convert.ToDecimal throws FormatException on text that is not a number,
-                        // and that exception reaches the event raiser.
-                        e.TareValue = Convert.ToDecimal(keypad.TareValue);
-                    }
-                    else
-                        e.Cancel = true;
-                }
-                return;
-            }
-            finally
-            {
-                if (m_logger.IsInfoEnabled)
-                    m_logger.Info("Exiting m_currentScale_KeyedTareRequired");
-            }
-        }
-
         void m_currentScale_WeightAvailable(object sender, WeightAvailableEventArgs e)
         {
             // Invoke blocks the scale thread until the title is updated, so readings are applied

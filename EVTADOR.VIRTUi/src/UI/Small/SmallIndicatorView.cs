@@ -176,19 +176,6 @@ namespace EVTADOR.VIRTUi.UI.Small
             this.secCapLabel.Text = string.Format(EVTADOR.VIRTUi.Properties.Resources.SecCLabel, this.m_currentScale.SecLabel);
         }
 
-        private void m_currentScale_KeyedTareRequired(object sender, KeyedTareRequiredEventArgs e)
-        {
-            using (Keypad keypad = new Keypad(this.m_currentScale.Snapshot.PrintableUnitsString))
-            {
-                e.Cancel = keypad.ShowDialog(this) != DialogResult.OK;
-                if (!e.Cancel)
-                {
-                    e.ClearTare = keypad.ClearTare;
-                    e.TareValue = Convert.ToDecimal(keypad.TareValue);
-                }
-            }
-        }
-
         private void InitializeControlButtons()
         {
             // The three window controls sit in the top-right corner at y = 10, each 22 x 19,
